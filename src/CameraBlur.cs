@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CameraBlur : MonoBehaviour
+{
+    void Start()
+    {
+        if (SingletonBase<GameManager>.Instance.DeviceCanHandleFullScreenBlur())
+        {
+        }
+    }
+}

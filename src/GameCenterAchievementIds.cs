@@ -1,0 +1,35 @@
+using UnityEngine;
+
+/// <summary>
+/// Achievement id constants for Game Center.
+/// </summary>
+public static class GameCenterAchievementIds
+{
+    /// <summary>
+    /// These values match the GPGSIds achievement values, so both platforms share the same
+    /// identifier strings.
+    /// </summary>
+    public const string achievement_soccer_hobbyist = "ACHIEVEMENT_SOCCER_HOBBYIST_ID";
+
+    public const string achievement_soccer_professional = "ACHIEVEMENT_SOCCER_PROFESSIONAL_ID";
+
+    public const string achievement_friendship_is_magic = "ACHIEVEMENT_FRIENDSHIP_IS_MAGIC_ID";
+
+    public const string achievement_show_them_your_moves = "ACHIEVEMENT_SHOW_THEM_YOUR_MOVES_ID";
+
+    public const string achievement_catch_them_all = "ACHIEVEMENT_CATCH_THEM_ALL_ID";
+
+    public const string achievement_beginner_completionist = "ACHIEVEMENT_BEGINNER_COMPLETIONIST_ID";
+
+    public const string achievement_master_completionist = "ACHIEVEMENT_MASTER_COMPLETIONIST_ID";
+
+    public const string achievement_beginner_upgrader = "ACHIEVEMENT_BEGINNER_UPGRADER_ID";
+
+    public const string achievement_master_upgrader = "ACHIEVEMENT_MASTER_UPGRADER_ID";
+
+    public const string achievement_strong_as_a_diamond = "ACHIEVEMENT_STRONG_AS_A_DIAMOND_ID";
+
+    public const string achievement_become_a_star = "ACHIEVEMENT_BECOME_A_STAR_ID";
+
+    public const string achievement_become_a_super_star = "ACHIEVEMENT_BECOME_A_SUPER_STAR_ID";
+}

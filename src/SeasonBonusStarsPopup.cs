@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class SeasonBonusStarsPopup : PopupBase
+{
+	public void ShowNextPopup()
+	{
+		Destroy(gameObject);
+		MenuHandlerScript.ShowSeasonBeganPopup();
+	}
+}

@@ -1,0 +1,33 @@
+namespace Utils
+{
+    public class GlobalConstants
+    {
+        private GlobalConstants()
+        {
+        }
+
+        #region CONSTANTS
+
+        public static float FixedDeltaTime = 0.02f;
+
+        // Ratio that converts radians to degrees per second
+        public static double TyreVelocityRatio = 57.29577951308232;
+
+        public static double BodyRotationSpeedRatio = 70d;
+
+        public static double BodyTorqueRatio = 2d;
+
+        #endregion CONSTANTS
+
+        public static float LevelWidthInPixels = 454f;
+
+        public static float LevelHeightInPixels = 307f;
+
+        public static float DefaultMinWaterLevel = 50f;
+
+        public static float DefaultMaxWaterLevel = 230f;
+
+        public static int FBLikeRewardAmount = 200;
+
+    }
+}
