@@ -124,7 +124,7 @@ public class AudioManager : SingletonBase<AudioManager>
 		}
 	}
 
-	public void FXPlayOneShot(string audioID, float volume, float pitch, float pan, bool playInMenu = false)
+	public void FXPlayOneShot(string audioID, float volume, float pitch = 1f, float pan = 0f, bool playInMenu = false)
 	{
 		if (!playInMenu && GameManager.Instance.matchSettings.demoMode )
 		{
@@ -158,7 +158,7 @@ public class AudioManager : SingletonBase<AudioManager>
 	/// Plays a one shot.
 	/// </summary>
 	/// <param name="fxSoundFileNames">Fx sound file names.</param>
-	public void PlayRandomFXOneShot(string[] fxSoundFileNames)
+	public void PlayRandomFXOneShot(params string[] fxSoundFileNames)
 	{
 		// Picks an index in 0..Length-1. Rounding makes the first and last entries half as likely
 		// as the others; with 3 names the odds are 25%, 50% and 25%. An empty array throws.
@@ -168,7 +168,7 @@ public class AudioManager : SingletonBase<AudioManager>
 
 	}
 		
-	public void PlayRandomFXOneShot(string[] fxSoundFileNames, float volume, float pitch, float pan) {
+	public void PlayRandomFXOneShot(string[] fxSoundFileNames, float volume, float pitch = 1f, float pan = 0f) {
 		int randomInt = Mathf.RoundToInt(Random.Range(0.0f, fxSoundFileNames.Length - 1.0f));
 
 		FXPlayOneShot(fxSoundFileNames[randomInt], volume, pitch, pan, false);

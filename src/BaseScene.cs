@@ -785,7 +785,7 @@ public class BaseScene : MonoBehaviour {
         foreach (Arena level in StaticDataObjects.Levels) {
             // Levels unlocked from the start are excluded from random picks, both here and in
             // GetAvailableLevels.
-            if (level.unlockedBy == UnlockSource.Initial) {
+            if (level.unlockedBy == UnlockedBy.None) {
                 // don't include non-unlockable levels
                 continue;
             }
@@ -810,7 +810,7 @@ public class BaseScene : MonoBehaviour {
                 continue;
             }
 
-            if (_gman.GetLevel(levelid).unlockedBy == UnlockSource.Initial) {
+            if (_gman.GetLevel(levelid).unlockedBy == UnlockedBy.None) {
                 // don't include non-unlockable levels
                 continue;
             }
@@ -975,7 +975,7 @@ public class BaseScene : MonoBehaviour {
         CarBehavior car = _gman.GetCar(pool[randomId]);
 
         // pick another car if this one isn't unlocked
-        while (car.unlockedBy == UnlockSource.Initial) {
+        while (car.unlockedBy == UnlockedBy.None) {
             randomId = UnityEngine.Random.Range(0, pool.Length);
             car = _gman.GetCar(pool[randomId]);
         }
@@ -991,7 +991,7 @@ public class BaseScene : MonoBehaviour {
         List<CarBehavior> cars = new List<CarBehavior>();
 
         foreach (CarBehavior car in StaticDataObjects.Cars) {
-            if (car.unlockedBy == UnlockSource.Initial) {
+            if (car.unlockedBy == UnlockedBy.None) {
                 continue;
             }
 
@@ -1209,7 +1209,7 @@ public class BaseScene : MonoBehaviour {
         // this frame. Detaching the camera here keeps it from being destroyed with a rotating part
         // it was parented to.
         _levelCamera.transform.parent = null;
-        if (mapScript.cameraPosition == LevelCameraPosition.Default) {
+        if (mapScript.cameraPosition == LevelCameraPosition.Top) {
 
             _levelCamera.transform.position = new Vector3(0, _cameraHeight, -10);
 

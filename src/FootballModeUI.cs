@@ -556,7 +556,7 @@ public class FootballModeUI : MonoBehaviour {
         // a score of 0 or one above the slot count would index out of the array.
         int refIndex = !NetworkServer.active && NetworkClient.active ? p1BlancStars.Length - 1 - index : index;
 
-        if (SingletonBase<QualitySettingsManager>.Instance.GetQualityLevel() != Utils.QualityLevel.Low) {
+        if (SingletonBase<QualitySettingsManager>.Instance.GetQualityLevel() != (int)Utils.QualityLevel.Low) {
           GameObject test = p1ScoreStars[refIndex];
           ShowSpinnerAtPosition(blueSpinner, p1ScoreStars[refIndex].transform.position);
         }
@@ -564,7 +564,7 @@ public class FootballModeUI : MonoBehaviour {
       else if (player == 2) {
         int refIndex = !NetworkServer.active && NetworkClient.active ? index : p2BlancStars.Length - 1 - index;
 
-        if (SingletonBase<QualitySettingsManager>.Instance.GetQualityLevel() != Utils.QualityLevel.Low) {
+        if (SingletonBase<QualitySettingsManager>.Instance.GetQualityLevel() != (int)Utils.QualityLevel.Low) {
           ShowSpinnerAtPosition(redSpinner, p2ScoreStars[refIndex].transform.position);
         }
       }

@@ -68,9 +68,9 @@ public class GameOverPanel : MonoBehaviour
 		if (GameManager.Instance.matchSettings.gameMode == Utils.GameMode.Multiplayer)
 		{
 			this.buttonSetupObj.SetActive(false);
-			if (GameManager.Instance.multiplayerSettings.multiplayerMode == Utils.GameMode.Campaign)
+			if (GameManager.Instance.multiplayerSettings.multiplayerMode == GameManager.MultiplayerMode.Football)
 			{
-				// adCounter starts at 2, so the first campaign multiplayer game-over triggers the
+				// adCounter starts at 2, so the first football multiplayer game-over triggers the
 				// interstitial; after that it fires every third time (reset to 0, then counts 1,
 				// 2).
 				if (GameOverPanel.adCounter >= 2)

@@ -1047,7 +1047,7 @@ public class GameUI : MonoBehaviour {
 	{
 		switch (key)
 		{
-		case InputManager.Keys.Back: OnAndroidBackButtonClick();
+		case InputManager.Keys.AndroidBackButton: OnAndroidBackButtonClick();
 			break;
 		default:
 			break;

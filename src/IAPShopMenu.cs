@@ -76,7 +76,7 @@ public class IAPShopMenu : MonoBehaviour
 	{
 		GameManager instance = SingletonBase<GameManager>.Instance;
 		descriptionText.text = string.Empty;
-		AnalyticsController.Event("Enter IAP Shop", "Menu");
+		AnalyticsController.Event("Enter IAP Shop", new string[] { "Menu" });
 		int num = 40;
 		// The flag is forced to 0 and saved before the test, so the small starter pack branch
 		// below is never reached from here.
@@ -241,7 +241,7 @@ public class IAPShopMenu : MonoBehaviour
 			SingletonBase<GameManager>.Instance.GotIncomeFromSource(GlobalConstants.FBLikeRewardAmount, "FB like reward");
 			instance.SaveGame();
 			SingletonBase<GameManager>.Instance.AddCoins(GlobalConstants.FBLikeRewardAmount);
-			AnalyticsController.Event("Like On Facebook Clicked", "Social");
+			AnalyticsController.Event("Like On Facebook Clicked", new string[] { "Social" });
 			_fbButton.SetActive(false);
 			contentRect.sizeDelta = new Vector2(contentRect.sizeDelta.x - normalItemWidth, contentRect.sizeDelta.y);
 			Debug.Log("Facebook like complete.");

@@ -214,7 +214,7 @@ public class LocalizationManager : SingletonBase<LocalizationManager>
     /// <param name="key"></param>
     /// <param name="replaceStrings"></param>
     /// <returns></returns>
-    public string GetFormattedString(string key, string[] replaceStrings)
+    public string GetFormattedString(string key, params string[] replaceStrings)
     {
         // Each replacement value is also looked up as a key, and values with no translation pass
         // through unchanged. String.Format throws if the text uses a placeholder index beyond the

@@ -47,7 +47,7 @@ public class LocalizedLabel : MonoBehaviour
     SetText();
   }
 
-  public void SetKey(string key, string[] localizationReplaceStrings)
+  public void SetKey(string key, params string[] localizationReplaceStrings)
   {
     localizationKey = key;
     this.localizationReplaceStrings = localizationReplaceStrings;

@@ -612,7 +612,7 @@ public class MainMenu : MenuScreenBase
 		{
 			// Cars and levels with no unlock conditions are already available, so only the locked
 			// ones are added.
-			if (car.unlockedBy != UnlockByType.NoConditions)
+			if (car.unlockedBy != UnlockedBy.None)
 			{
 				SingletonBase<GameManager>.Instance.PlayerData.openCarIds.Add(car.id);
 			}
@@ -621,7 +621,7 @@ public class MainMenu : MenuScreenBase
 		}
 		foreach (Arena level in StaticDataObjects.Levels)
 		{
-			if (level.unlockedBy != UnlockByType.NoConditions)
+			if (level.unlockedBy != UnlockedBy.None)
 			{
 				SingletonBase<GameManager>.Instance.PlayerData.openLevelIds.Add(level.id);
 			}

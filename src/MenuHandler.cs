@@ -620,7 +620,7 @@ public class MenuHandler : MonoBehaviour
 	{
 		switch (key)
 		{
-		case InputManager.Keys.Back:
+		case InputManager.Keys.AndroidBackButton:
 			OnAndroidBackButtonClick();
 			break;
 		default:

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Utils = BlackLayer.Utils;
 
 public class MissionPoolMenu : MenuScreenBase
 {

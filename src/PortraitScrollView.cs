@@ -37,10 +37,10 @@ public class PortraitScrollView : ScrollViewBehavior,ScrollViewBehavior.Listener
 
 		GameManager gman = SingletonBase<GameManager>.Instance;
 
-		// Characters marked NotUnlockable are never listed.
+		// Characters with UnlockedBy.None are never listed.
 		foreach(CarBehavior car in StaticDataObjects.Cars)
 		{
-			if(car.unlockedBy == CarBehavior.UnlockedBy.NotUnlockable)
+			if(car.unlockedBy == Utils.UnlockedBy.None)
 				continue;
 			
 			_cars.Add(car);
@@ -74,7 +74,7 @@ public class PortraitScrollView : ScrollViewBehavior,ScrollViewBehavior.Listener
 		CurrentItem = 0;
 	}
 
-	public override GameObject ObjectAtIndex (int index, bool loadIfNotInCache)
+	public override GameObject ObjectAtIndex (int index, bool loadIfNotInCache = true)
 	{
 		GameObject item;
 		try {

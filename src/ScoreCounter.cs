@@ -10,6 +10,15 @@ using UnityEngine.Networking;
 public class ScoreCounter : MonoBehaviour
 {
     /// <summary>
+    /// The player numbers ScoreForPlayer and the scenes use: 1 is blue, 2 is red.
+    /// </summary>
+    public enum Player
+    {
+        ONE = 1,
+        TWO = 2
+    }
+
+    /// <summary>
     /// Shared across all instances and never reset here, so each new counter gets the next number
     /// for the whole run.
     /// </summary>

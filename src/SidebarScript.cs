@@ -7,6 +7,15 @@ using UnityEngine.UI;
 /// </summary>
 public class SidebarScript : MenuScreenBase {
 
+    /// <summary>
+    /// Values for OnClick, which takes them as Utils.Menus: the trophy room is the statistics menu
+    /// and the store the IAP shop.
+    /// </summary>
+    public enum Buttons {
+        TrophyRoom = (int)Utils.Menus.Statistics,
+        Store = (int)Utils.Menus.IAPShop
+    }
+
     public GameObject Button1PSide;
     public GameObject SettingsButton;
     public GameObject UpgradeButton;

@@ -380,7 +380,7 @@ public class SportsMissionPool
 			// Test if requirement is met
 			switch (request.type)
 			{
-			case RequirementType.Car:
+			case RequirementType.Character:
 				if (!HasCharacter(int.Parse(request.param)))
 				{
 					return null;

@@ -11,6 +11,10 @@ public class SyncTransform : NetworkBehaviour {
 	public int              playerNumber;
 	[SyncVar]
 	public float            originalRotation;
+	/// <summary>
+	/// Setter of the SyncVar originalRotation, named as the engine's network code generator names it.
+	/// </summary>
+	public float NetworkoriginalRotation { get { return originalRotation; } set { originalRotation = value; } }
 	public bool             isServer;
 	public float            networkFrameDone;
 	public bool             useAdvancedSynchronization;

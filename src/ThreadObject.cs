@@ -39,7 +39,7 @@ public class ThreadObject
         return false;
     }
     
-    IEnumerator WaitFor() {
+    public IEnumerator WaitFor() {
         while (!Update()) yield return null;
     }
     

@@ -105,7 +105,7 @@ namespace Serializer
         public class Reward
         {
             public Reward() { }
-            public Reward(RewardType type, int value, int characterId)
+            public Reward(RewardType type, int value, int characterId = 0)
             {
                 this.type = type;
                 this.value = value;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Utils;
 using System.Collections;
 using System.Reflection;
+using Debug = UnityEngine.Debug;
 
 namespace Serializer
 {

@@ -11,11 +11,11 @@ namespace Utils
         public static float FixedDeltaTime = 0.02f;
 
         // Ratio that converts radians to degrees per second
-        public static double TyreVelocityRatio = 57.29577951308232;
+        public static float TyreVelocityRatio = 57.29577951308232f;
 
-        public static double BodyRotationSpeedRatio = 70d;
+        public static float BodyRotationSpeedRatio = 70f;
 
-        public static double BodyTorqueRatio = 2d;
+        public static float BodyTorqueRatio = 2f;
 
         #endregion CONSTANTS
 

@@ -5,6 +5,24 @@ namespace Utils
 {
 	public class PromotionItem
 	{
+		/// <summary>
+		/// Item ids, which SportsBobbleHeadManager matches to pick each item's bubble and button
+		/// (98 onboarding tickets, 100 what's new video, 101 mission, 102 Facebook, 103 casino,
+		/// 104 upgrade, 105 cross-promo, 106 video, 107 Everyplay video). No item here uses 99.
+		/// </summary>
+		public enum Index
+		{
+			CongratulationsTakeTickets = 98,
+			CheckOutWhatsNew = 100,
+			WaitingForNewKoth,
+			LikeOnFacebook,
+			SoendCoinsToWinNewContent,
+			UpgradeCharacters,
+			DriveAhead,
+			YoutubeVideo,
+			EveryplayVideo
+		}
+
 		[NonSerialized]
 		private GameObject _queryObject;
 		public int id;

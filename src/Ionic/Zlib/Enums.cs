@@ -328,6 +328,35 @@ namespace PlayFab.UUnit
 
 namespace Serializer
 {
+    /// <summary>
+    /// Car ids as the ladder passes them to GameManager.GetCar. RD85R is the formula car (CarID.formula),
+    /// the one drawn with the formula_blue_built sprite; P16 follows it.
+    /// </summary>
+    public enum eCarId
+    {
+        CAR_ID_RD85R = CarID.formula,
+        CAR_ID_P16
+    }
+
+    /// <summary>
+    /// Phase numbers stored in PlayerData.gamePhase. The ladder onboarding runs in phase 1 and
+    /// ends by moving to PHASE_PICKER, the phase MainMenu sets once the ladder intro was shown.
+    /// </summary>
+    public enum eGamePhase
+    {
+        PHASE_PICKER = 2
+    }
+
+    /// <summary>
+    /// Who a ladder car stands for (LadderCar.carType): the local player, a friend, or a red rival.
+    /// </summary>
+    public enum eGender
+    {
+        ME,
+        YOU,
+        CPU
+    }
+
     public enum MissionPoolType
     {
         Classic,
@@ -405,7 +434,17 @@ namespace Utils
         Multiplayer, 
         Football, 
         FootballMission, 
-        FootballKoth
+        FootballKoth,
+        FootballCareer
+    }
+
+    /// <summary>
+    /// Phase number stored in PlayerData.gamePhase. The referral reward promotion shows in this
+    /// phase, and its button (SportsBobbleHeadManager.OnClickAddTickets) moves on to phase 10.
+    /// </summary>
+    public enum GamePhase
+    {
+        RefferalFriendFounded = 9
     }
 
     public enum GroundType
@@ -420,6 +459,15 @@ namespace Utils
         Car, 
         Level, 
         Helmet
+    }
+
+    /// <summary>
+    /// Current is -1, the value of PlayerData.currentLanguage that makes LocalizationManager take
+    /// the device language.
+    /// </summary>
+    public enum Language
+    {
+        Current = -1
     }
 
     public enum LevelCameraPosition
@@ -461,6 +509,14 @@ namespace Utils
         Tower
     }
 
+    /// <summary>
+    /// Slide directions stored in MenuScreenBase.EnterDir and ExitDir as ints; Left is 0.
+    /// </summary>
+    public enum MenuEnterExitDirection
+    {
+        Left
+    }
+
     public enum Menus
     {
         /// <summary>
@@ -480,6 +536,16 @@ namespace Utils
         SuperstarStadium,
         VoteForNewSport,
         CharacterUpgrade
+    }
+
+    /// <summary>
+    /// Phase numbers stored in PlayerData.gamePhase: SidebarScript starts the upgrade tutorial in
+    /// phase 2 and finishes it in phase 3.
+    /// </summary>
+    public enum OnboardingPhases
+    {
+        UpgradeIntro = 2,
+        UpgradeUpgrade
     }
 
     public enum Orientation
@@ -519,6 +585,14 @@ namespace Utils
         KingOfTheHill
     }
 
+    /// <summary>
+    /// Low is 0, the level QualitySettingsManager.GetQualityLevel reports for low-powered devices.
+    /// </summary>
+    public enum QualityLevel
+    {
+        Low
+    }
+
     public enum Scenes
     {
         Main, 
@@ -534,6 +608,18 @@ namespace Utils
         Basketball,
         StreetBasketball,
         MotorSports
+    }
+
+    /// <summary>
+    /// Inactive is 0, the value of an unset field of this type.
+    /// </summary>
+    public enum SuddenDeathState
+    {
+        Inactive,
+        Ascending,
+        Stationary,
+        Descending,
+        FastRetracting
     }
 
     public enum SuddenDeathType
@@ -571,6 +657,13 @@ namespace Utils.Binary
         SingleDimensional, 
         Jagged, 
         MultiDimensional
+    }
+
+    /// <summary>
+    /// The identity an IInternalMessage is addressed to.
+    /// </summary>
+    internal class Identity
+    {
     }
 
     internal interface IInternalMessage
