@@ -11,6 +11,7 @@ public class SyncTransform : NetworkBehaviour {
 	public int              playerNumber;
 	[SyncVar]
 	public float            originalRotation;
+	public float NetworkoriginalRotation { get { return originalRotation; } set { originalRotation = value; } }
 	public bool             isServer;
 	public float            networkFrameDone;
 	public bool             useAdvancedSynchronization;
