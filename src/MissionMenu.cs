@@ -1,4 +1,3 @@
-using BlackLayer;
 using System;
 using System.Collections;
 using System.Collections.Generic;

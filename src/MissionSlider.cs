@@ -1,5 +1,4 @@
 using UnityEngine;
-using BlackLayer;
 
 [RequireComponent(typeof(Animator))]
 public class MissionSlider : MonoBehaviour

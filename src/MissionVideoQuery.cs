@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using BlackLayer;
 using System.Text;
 
 public class MissionVideoQuery : MonoBehaviour
