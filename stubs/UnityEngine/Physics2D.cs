@@ -185,7 +185,8 @@ namespace UnityEngine
         // Nothing collides, so there is nothing to ignore.
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2) { }
 
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask) { return new Collider2D[0]; }
+        // The default mask is every layer but Ignore Raycast.
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = ~4) { return new Collider2D[0]; }
 
         public static Collider2D[] OverlapAreaAll(Vector2 pointA, Vector2 pointB, int layerMask) { return new Collider2D[0]; }
     }

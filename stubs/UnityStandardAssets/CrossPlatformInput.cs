@@ -16,6 +16,13 @@ namespace UnityStandardAssets.CrossPlatformInput
             else axes.Add(axis.name, axis);
         }
 
+        // An axis nobody registered reads the device's, where nothing is pressed.
+        public static float GetAxis(string name)
+        {
+            VirtualAxis axis;
+            return axes.TryGetValue(name, out axis) ? axis.GetValue : Input.GetAxis(name);
+        }
+
         public static void UnRegisterVirtualAxis(string name) { axes.Remove(name); }
 
         public class VirtualAxis
