@@ -301,7 +301,7 @@ public partial class GameManager : SingletonBase<GameManager>
 		float sessionTime = Time.realtimeSinceStartup;
 		Debug.Log("Application quitting");
 		Debug.Log("session time: " + sessionTime + " seconds");
-		SaveGame();
+		SaveGameNow();
         _timeManager.Destroy();
 	}
 

@@ -39,6 +39,7 @@ namespace UnityEngine
         /// <summary>Runs the given number of frames, or until Application.Quit; then quits as the engine does.</summary>
         public static void RunFrames(int frames)
         {
+            quitRequested = false;
             for (int i = 0; i < frames && !quitRequested; i++) Step();
             Quit();
         }

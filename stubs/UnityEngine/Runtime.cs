@@ -102,7 +102,6 @@ namespace UnityEngine
         internal static void Flush()
         {
             if (values == null) return;
-            Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllLines(FilePath, values.Select(p => Uri.EscapeDataString(p.Key) + "\t" + Uri.EscapeDataString(p.Value)).ToArray());
             values = null;
         }
@@ -132,6 +131,8 @@ namespace UnityEngine
                 string path = Environment.GetEnvironmentVariable(DataPathVariable);
                 if (string.IsNullOrEmpty(path))
                     path = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local/share"), "Program");
+                // As on the engine, the folder is there for the game to write in.
+                Directory.CreateDirectory(path);
                 return path;
             }
         }
