@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -10,33 +9,22 @@ namespace Tests
         [Fact]
         public void TheSecondStartGoesOnWithTheFirstStartsSavedProgress()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid());
-            Environment.SetEnvironmentVariable(Application.DataPathVariable, folder);
-            try
+            using (var run = new GameRun())
             {
-                Player.Program.Start();
-                GameManager game = SingletonBase<GameManager>.Instance;
-                Assert.True(game.FirstRun);
+                Assert.True(run.Game.FirstRun);
                 Assert.Equal(1, PlayerPrefs.GetInt("MusicEnabled"));
-                game.PlayerData.coins += 321;
-                int coins = game.PlayerData.coins;
-                game.SaveGame();
-                for (int i = 0; i < 3 * 60; i++) EngineLoop.Step();
-                Assert.True(File.Exists(Path.Combine(folder, "gamedatau")));
-                game.PlayerData.coins += 1;
-                EngineLoop.RunFrames(1);
+                run.Game.PlayerData.coins += 321;
+                int coins = run.Game.PlayerData.coins;
+                run.Game.SaveGame();
+                run.Frames(3 * 60);
+                Assert.True(File.Exists(Path.Combine(run.Folder, "gamedatau")));
+                run.Game.PlayerData.coins += 1;
 
-                Player.Program.Start();
-                game = SingletonBase<GameManager>.Instance;
-                Assert.False(game.FirstRun);
-                Assert.Equal(coins + 1, game.PlayerData.coins);
-                Assert.True(File.Exists(Path.Combine(folder, "backup1")));
-                EngineLoop.RunFrames(1);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable(Application.DataPathVariable, null);
-                Directory.Delete(folder, true);
+                run.Restart();
+
+                Assert.False(run.Game.FirstRun);
+                Assert.Equal(coins + 1, run.Game.PlayerData.coins);
+                Assert.True(File.Exists(Path.Combine(run.Folder, "backup1")));
             }
         }
     }
