@@ -15,7 +15,7 @@ namespace Player
         // and the singletons the game reads through SingletonBase<T>.Instance.
         static readonly Type[][] startUpObjects =
         {
-            new[] { typeof(MyNetworkManager), typeof(NetworkManagerHUD), typeof(GameManager), typeof(LeaderboardManager) },
+            new[] { typeof(MyNetworkManager), typeof(NetworkManagerHUD), typeof(GameManager), typeof(LeaderboardManager), typeof(NetworkConnector) },
             new[] { typeof(LocalizationManager) },
             new[] { typeof(AudioManager), typeof(AudioSource), typeof(AudioSource), typeof(AudioSource) },
             new[] { typeof(LeagueManager) },

@@ -1,7 +1,7 @@
 // Stand-in of the engine's runtime services (Time, Debug, PlayerPrefs, Application, Resources,
 // Screen, Input, SystemInfo): not the engine. Time moves a fixed step a frame; Debug writes to the
 // console; PlayerPrefs live in a file; Resources read TextAssets from the Resources folder beside
-// the game; Input has nothing pressed.
+// the game; Input has nothing pressed but the keys a test presses, each down for one frame.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -232,7 +232,22 @@ namespace UnityEngine
         public static float GetAxis(string axisName) { return 0f; }
         public static bool GetButton(string buttonName) { return false; }
         public static bool GetButtonDown(string buttonName) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+
+        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+
+        // A test's key press: the key is down during the next frame.
+        public static void PressKeyForTest(KeyCode key)
+        {
+            if (keysDown.Count == 0) EngineLoop.FrameEnded += ReleaseKeys;
+            keysDown.Add(key);
+        }
+
+        static void ReleaseKeys()
+        {
+            keysDown.Clear();
+            EngineLoop.FrameEnded -= ReleaseKeys;
+        }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
     }
