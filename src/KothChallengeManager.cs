@@ -52,13 +52,10 @@ public class KothChallengeManager
         {
             if (!forced)
             {
-                // This check uses GetServerTime, while GetNextKoth stamps the new time with
-                // GetServerOrDeviceTime. If those two clocks disagree, the weekday test may fail
-                // again on the next call.
                 if (SingletonBase<GameManager>.Instance.PlayerData.currentKothTime -
-                    SingletonBase<GameManager>.Instance.GetServerTime() > TimeSpan.FromDays(1) ||
+                    SingletonBase<GameManager>.Instance.GetServerOrDeviceTime() > TimeSpan.FromDays(1) ||
                     SingletonBase<GameManager>.Instance.PlayerData.currentKothTime.DayOfWeek !=
-                    SingletonBase<GameManager>.Instance.GetServerTime().DayOfWeek)
+                    SingletonBase<GameManager>.Instance.GetServerOrDeviceTime().DayOfWeek)
                 {
                     GetNextKoth();
                 }

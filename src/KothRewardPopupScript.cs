@@ -153,17 +153,16 @@ public class KothRewardPopupScript : MonoBehaviour {
 		else
 		{
 			int i = 0;
-			// Set to 3 and then increased by i, so a grant of i points credits 3 + i.
 			upgradePointsGiven = 3;
 			int forFun = SingletonBase<GameManager>.Instance.GetCharIdForUpgrades(3, out i);
+			upgradeChar = forFun;
 			// -1 means no character can take upgrades. Two tickets are given instead.
 			if (forFun != -1)
 			{
 				BigSprite = Resources.Load<Sprite>("Character Portraits/character_portrait_" + forFun + "_blue");
 				amount = i + "";
 				SmallSprite = SmallUpgrade;
-				upgradePointsGiven += i;
-				upgradeChar = forFun;
+				upgradePointsGiven = i;
 			}
 			else
 			{

@@ -198,7 +198,7 @@ namespace Serializer
                         {
                             Reset();
                         }
-                        else if (completed == false && status >= requirement && e.victoryCondition == true)
+                        else if (completed == false && status < requirement && e.victoryCondition == true)
                         {
                             Complete();
                         }

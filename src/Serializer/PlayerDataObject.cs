@@ -146,7 +146,7 @@ namespace Serializer {
 		public List<string> shownPopupMessages;
 
 		[OptionalField(VersionAdded= 51)]
-		public RedRival[] redRivals;
+		public RedRival[] redRivals = new RedRival[0];
 
 		[OptionalField(VersionAdded= 52)]
 		public bool LadderOnboardingShown;
