@@ -82,6 +82,7 @@ namespace UnityEngine
             if (componentType == typeof(Transform)) return transformValue;
             if (componentType == typeof(RectTransform) && transformValue is RectTransform) return transformValue;
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            FillSerializedFields(c, 0);
             Attach(c);
             foreach (var required in componentType.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>())
                 foreach (Type r in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })

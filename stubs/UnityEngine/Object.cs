@@ -244,6 +244,32 @@ namespace UnityEngine
             }
         }
 
+        // As the engine's serializer leaves a new component: a serialized field of a string, an
+        // array, a list or a serializable class is never null.
+        internal static void FillSerializedFields(object target, int depth)
+        {
+            for (Type t = target.GetType(); t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(InstanceFields))
+                {
+                    if (f.IsNotSerialized || f.IsInitOnly || f.GetValue(target) != null) continue;
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
+                    object value = SerializedDefault(f.FieldType, depth);
+                    if (value != null) f.SetValue(target, value);
+                }
+        }
+
+        static object SerializedDefault(Type type, int depth)
+        {
+            if (type == typeof(string)) return "";
+            if (type.IsArray && type.GetArrayRank() == 1) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (depth >= 7 || !type.IsClass || type.IsAbstract || typeof(Object).IsAssignableFrom(type) || typeof(Delegate).IsAssignableFrom(type)
+                || !type.IsDefined(typeof(SerializableAttribute), false) || type.GetConstructor(Type.EmptyTypes) == null) return null;
+            object value = Activator.CreateInstance(type);
+            FillSerializedFields(value, depth + 1);
+            return value;
+        }
+
         static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
         {
             if (value == null) return null;

@@ -177,6 +177,8 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var s = new Store { listener = listener, collection = new ProductCollection(builder.products.Select(d => new Product(d))) };
+            // A new start of the store: what an earlier run left waiting is not answered.
+            pending.Clear();
             Later(() => { store = s; listener.OnInitialized(s, s); });
         }
 
