@@ -72,7 +72,7 @@ public class IAPButtonHandler : MonoBehaviour
 	    {
 		    if (ts.Minutes == 1)
 		    {
-			    return "1  " + SingletonBase<LocalizationManager>.Instance.GetString("minute");
+			    return "1 " + SingletonBase<LocalizationManager>.Instance.GetString("minute");
 		    }
 
 		    return ts.Minutes + " " + SingletonBase<LocalizationManager>.Instance.GetString("minutes");
