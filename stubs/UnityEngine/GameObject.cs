@@ -83,6 +83,7 @@ namespace UnityEngine
             if (componentType == typeof(Transform)) return transformValue;
             if (componentType == typeof(RectTransform) && transformValue is RectTransform) return transformValue;
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            FillSerializedFields(c, 0);
             Attach(c);
             NewSerializedClasses(c, 0);
             foreach (var required in componentType.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>())
