@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -85,30 +84,11 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(componentType, true);
             FillSerializedFields(c, 0);
             Attach(c);
-            NewSerializedClasses(c, 0);
             foreach (var required in componentType.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>())
                 foreach (Type r in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
                     if (r != null && !r.IsAbstract && GetComponent(r) == null) AddComponent(r);
             if (activeInHierarchy) EngineLoop.Activate(c);
             return c;
-        }
-
-        // As the engine's serializer does, gives each serialized field of a [Serializable] class of the
-        // game's own a new instance where it holds none.
-        static void NewSerializedClasses(object target, int depth)
-        {
-            for (Type t = target.GetType(); t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    Type ft = f.FieldType;
-                    if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))) continue;
-                    if (depth > 6 || ft.IsValueType || ft.IsAbstract || ft.IsGenericType || ft.Assembly == typeof(object).Assembly) continue;
-                    if (typeof(Object).IsAssignableFrom(ft) || !ft.IsDefined(typeof(SerializableAttribute), false) || ft.GetConstructor(Type.EmptyTypes) == null) continue;
-                    if (f.GetValue(target) != null) continue;
-                    object value = Activator.CreateInstance(ft);
-                    f.SetValue(target, value);
-                    NewSerializedClasses(value, depth + 1);
-                }
         }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
