@@ -18,8 +18,8 @@ public class CoinCounterAnimation : MonoBehaviour {
 	private int _currentValue = -1;
 
 	/// <summary>
-	/// NotStarted and ParticlesStarted snap the text to the balance each frame; only CounterStarted
-	/// rolls it step by step.
+	/// NotStarted snaps the text to the balance each frame; ParticlesStarted holds it while the coins
+	/// fly; only CounterStarted rolls it step by step.
 	/// </summary>
 	private CounterState _state;
 
@@ -133,7 +133,7 @@ public class CoinCounterAnimation : MonoBehaviour {
 				_state = CounterState.NotStarted;
 			}
 			UpdateText();
-		} else if ( _currentValue != _currencyValue ) {
+		} else if ( _state == CounterState.NotStarted && _currentValue != _currencyValue ) {
 			_currentValue = _currencyValue;
 			ReScaleCoinBar();
 			UpdateText();

@@ -1,7 +1,7 @@
 // Stand-in of the engine's runtime services (Time, Debug, PlayerPrefs, Application, Resources,
 // Screen, Input, SystemInfo): not the engine. Time moves a fixed step a frame; Debug writes to the
 // console; PlayerPrefs live in a file; Resources read TextAssets from the Resources folder beside
-// the game; Input has nothing pressed.
+// the game, and the prefabs a test hands in; Input has nothing pressed.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -173,7 +173,8 @@ namespace UnityEngine
 
         public static Object Load(string path, Type type)
         {
-            if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
+            Object given = added.Where(a => a.Key == path && a.Value != null && type.IsInstanceOfType(a.Value)).Select(a => a.Value).LastOrDefault();
+            if (given != null || !type.IsAssignableFrom(typeof(TextAsset))) return given;
             string file = textExtensions.Select(e => Path.Combine(Root, path) + e).FirstOrDefault(File.Exists);
             return file == null ? null : TextAsset.FromFile(file);
         }
@@ -181,9 +182,20 @@ namespace UnityEngine
         public static T[] LoadAll<T>(string path) where T : Object
         {
             string dir = Path.Combine(Root, path);
-            if (!typeof(T).IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return new T[0];
-            return Directory.GetFiles(dir).Where(f => textExtensions.Contains(Path.GetExtension(f))).OrderBy(f => f, StringComparer.Ordinal)
-                .Select(f => (T)(Object)TextAsset.FromFile(f)).ToArray();
+            T[] given = added.Where(a => a.Key == path && a.Value != null && a.Value is T).Select(a => (T)a.Value).ToArray();
+            if (!typeof(T).IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return given;
+            return given.Concat(Directory.GetFiles(dir).Where(f => textExtensions.Contains(Path.GetExtension(f))).OrderBy(f => f, StringComparer.Ordinal)
+                .Select(f => (T)(Object)TextAsset.FromFile(f))).ToArray();
+        }
+
+        // The assets (prefabs, sprites) a test hands in under their path, as the build's Resources folder
+        // would hold them: the art is not here. Load (the latest) and LoadAll return those still alive.
+        static readonly List<KeyValuePair<string, Object>> added = new List<KeyValuePair<string, Object>>();
+
+        public static void AddForTest(string path, Object asset)
+        {
+            added.RemoveAll(a => a.Value == null);
+            added.Add(new KeyValuePair<string, Object>(path, asset));
         }
 
         public static Object GetBuiltinResource(Type type, string path) { return null; }
