@@ -403,7 +403,7 @@ public class BaseScene : MonoBehaviour {
                 int newSeconds = (int)Mathf.Floor(_missionEndTime - _gameTimer);
 
                 if (newSeconds != seconds) {
-                    MissionTimerTick(newSeconds);
+                    OnMissionTimerTick(newSeconds);
 
                     // Fires once, when the countdown reaches 0. The roundOver check stops a second
                     // end from later ticks (-1, -2 and so on). If playerToWinByTime is neither 1
@@ -1153,6 +1153,8 @@ public class BaseScene : MonoBehaviour {
         }
 
         _roundSettings = SingletonBase<GameManager>.Instance.GetCurrentRoundSettings();
+        _missionTimerEnabled = _roundSettings.winByTime;
+        _missionEndTime = _roundSettings.winTime;
 
         GameObject[] additionalObjects = null;
 
@@ -1401,6 +1403,9 @@ public class BaseScene : MonoBehaviour {
         // Daily challenge progress is not counted while waiting for a new level.
         if (gman.PlayerData.dailySportsChallenge != null && !gman.PlayerData.waitingForNewLevel) {
             gman.PlayerData.dailySportsChallenge.IncreaseConditionTypeBy(type, amount);
+        }
+        if (gman.currentMission != null && gman.currentMission.active) {
+            gman.currentMission.IncreaseConditionTypeBy(type, amount);
         }
     }
     public void SetMissionEndConditionUpTo(Mission.EndConditionType type, int amount) {

@@ -69,8 +69,7 @@ public class SuperstarStadiumMenu : MenuScreenBase
 	public override void DidEnterMenu()
 	{
 		base.DidEnterMenu();
-
-
+		StartCoroutine(ShowNewMissionAfterSeconds(0.5f));
 	}
 
 	protected override void Start()
