@@ -166,13 +166,20 @@ namespace UnityEngine
 
         static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml" };
 
-        // Only text assets are here: the art is not.
+        // The art's prefabs are not here: a test places the ones it builds (kept inactive, as assets are).
+        static readonly Dictionary<string, Object> placed = new Dictionary<string, Object>();
+
+        public static void PlaceForTest(string path, Object asset) { placed[path] = asset; }
+
+        // Text assets from the folder, and what a test placed.
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
         public static Object Load(string path, Type type)
         {
+            Object asset;
+            if (placed.TryGetValue(path, out asset) && asset && type.IsInstanceOfType(asset)) return asset;
             if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
             string file = textExtensions.Select(e => Path.Combine(Root, path) + e).FirstOrDefault(File.Exists);
             return file == null ? null : TextAsset.FromFile(file);
@@ -181,7 +188,8 @@ namespace UnityEngine
         public static T[] LoadAll<T>(string path) where T : Object
         {
             string dir = Path.Combine(Root, path);
-            if (!typeof(T).IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return new T[0];
+            T[] assets = placed.Where(p => p.Key.StartsWith(path + "/") && p.Value && p.Value is T).OrderBy(p => p.Key, StringComparer.Ordinal).Select(p => (T)p.Value).ToArray();
+            if (!typeof(T).IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return assets;
             return Directory.GetFiles(dir).Where(f => textExtensions.Contains(Path.GetExtension(f))).OrderBy(f => f, StringComparer.Ordinal)
                 .Select(f => (T)(Object)TextAsset.FromFile(f)).ToArray();
         }

@@ -3,7 +3,7 @@
 // process and calls the lobby's callbacks in the order a host with one player meets them;
 // StartClient reaches no one (nothing leaves this machine) and ends in the client's disconnect
 // callback at the end of the frame. Scenes are not loaded here: a scene change records
-// networkSceneName and calls the callbacks.
+// networkSceneName and calls the callbacks. At quit the networking ends without callbacks.
 using System;
 using System.Collections.Generic;
 
@@ -31,6 +31,17 @@ namespace UnityEngine.Networking
             }
             singleton = this;
             DontDestroyOnLoad(gameObject);
+        }
+
+        // The process's networking ends with it: server, client and transport are gone (no callbacks).
+        void OnApplicationQuit()
+        {
+            if (singleton != this) return;
+            NetworkServer.Shutdown();
+            if (client != null) client.Shutdown();
+            client = null;
+            networkSceneName = "";
+            NetworkTransport.Shutdown();
         }
 
         public NetworkClient StartHost()
