@@ -74,16 +74,19 @@ namespace UnityEngine
         // OnApplicationQuit on every behaviour, then every object is destroyed and PlayerPrefs written.
         static void Quit()
         {
-            foreach (MonoBehaviour b in Object.Live<MonoBehaviour>()) if (!b.destroyed) Message(b, "OnApplicationQuit");
+            foreach (MonoBehaviour b in Object.Live<MonoBehaviour>()) if (!b.destroyed && b.gameObject != null) Message(b, "OnApplicationQuit");
             foreach (GameObject g in Object.Live<GameObject>()) if (!g.destroyed && g.transform.parent == null) g.DestroyNow();
             PlayerPrefs.Flush();
+            // What a quitting process leaves goes with it.
+            Time.timeScale = 1f;
+            Time.fixedDeltaTime = 0.02f;
         }
 
         /// <summary>Sends OnApplicationPause(paused) to every active behaviour, as the engine does when the app is paused or resumed.</summary>
         public static void ApplicationPause(bool paused)
         {
             foreach (MonoBehaviour b in Object.Live<MonoBehaviour>())
-                if (!b.destroyed && b.gameObject.activeInHierarchy) Call(b, "OnApplicationPause", new object[] { paused }, false);
+                if (!b.destroyed && b.gameObject != null && b.gameObject.activeInHierarchy) Call(b, "OnApplicationPause", new object[] { paused }, false);
         }
 
         static void Broadcast(string message)
