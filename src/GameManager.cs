@@ -601,6 +601,7 @@ public partial class GameManager : SingletonBase<GameManager>
 			PlayerData.dailySportsChallenge = null;
 			PlayerData.AIDifficultyChallenges = 0;
 			PlayerData.firstTimeHockey = true;
+			PlayerData.redRivals = new RedRival[0];
 			PlayerData.openLevelIds.UnionWith(new int[] {
 				113});
 		}
