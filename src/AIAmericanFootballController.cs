@@ -177,7 +177,7 @@ public class AIAmericanFootballController : ICarController
         {
             endPoint = ballPosition;
         }
-        else if(this.scoreCounter.spawnedSuddenDeathBalls != null)
+        else if(this.scoreCounter.spawnedSuddenDeathBalls != null && this.scoreCounter.spawnedSuddenDeathBalls.Count > 0)
         {
             if(this.scoreCounter.spawnedSuddenDeathBalls.Count > 0)
             {

@@ -187,7 +187,7 @@ public class AIFootballController : ICarController
         {
             endPoint = ballPosition;
         }
-        else if(this.scoreCounter.spawnedSuddenDeathBalls != null)
+        else if(this.scoreCounter.spawnedSuddenDeathBalls != null && this.scoreCounter.spawnedSuddenDeathBalls.Count > 0)
         {
             if(this.scoreCounter.spawnedSuddenDeathBalls.Count > 0)
             {

@@ -243,7 +243,7 @@ public class FootballScene : ClassicScene
             
             if (_gameTimer > GameManager.Instance.matchSettings.timer && !_scoreCounter.scoreIsTime)
             {
-                _scoreCounter.ScoreForPlayer((int)ScoreCounter.Player.ONE);
+                _scoreCounter.ScoreForPlayer((int)ScoreCounter.Player.ONE, true);
             }
         }
     }
