@@ -29,6 +29,16 @@ namespace Tests
                 .Invoke(target, new[] { argument });
         }
 
+        /// <summary>Leaves the engine's time at normal speed when the game quits, for the tests after this one.</summary>
+        public sealed class NormalTimeOnQuit : MonoBehaviour
+        {
+            void OnApplicationQuit()
+            {
+                Time.timeScale = 1f;
+                Time.fixedDeltaTime = Utils.GlobalConstants.FixedDeltaTime;
+            }
+        }
+
         /// <summary>The match scene with its game screen, the arena with its pitch, and the balls of every sport.</summary>
         sealed class Match
         {
@@ -103,7 +113,7 @@ namespace Tests
                 canvas.SetActive(true);
 
                 // The scene's camera.
-                var camera = new GameObject("Main Camera", typeof(Camera), typeof(CameraResizer));
+                var camera = new GameObject("Main Camera", typeof(Camera), typeof(CameraResizer), typeof(NormalTimeOnQuit));
                 camera.tag = "MainCamera";
 
                 // The scene's loader makes the scene manager with the football scene.
@@ -387,9 +397,11 @@ namespace Tests
             using (var run = new GameRun())
             {
                 var match = new Match(run, Utils.GameMode.FootballKoth, Utils.SportsType.Football, Utils.LevelTheme.Football);
-                // Challenge 3: collect what you can in the time; SetupKoth gives it its settings.
-                match.Game.PlayerData.currentKoth = 3;
-                match.Game.PlayerData.currentKothScore = -1;
+                // A Thursday's challenge, as the time manager's last poll left the network time:
+                // collect what you can in the time; SetupKoth gives it its settings.
+                match.Game.PlayerData.networkDateTimeReference = new DateTime(2025, 3, 6, 12, 0, 0);
+                match.Game.PlayerData.processorTimeReference = Environment.TickCount & int.MaxValue;
+                Assert.Equal(3, match.Game.kothChallengeManager.GetKothChallenge().id);
                 match.Game.matchSettings.timer = 1f;
                 match.Counter.useSuddenDeath = false;
                 run.Frames(30);
