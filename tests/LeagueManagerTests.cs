@@ -59,7 +59,7 @@ namespace Tests
                 DroneLeague statusDrone = status.GetComponent<DroneLeague>();
                 int bronzeBar = league.GetRequiredStars(Ranks.Bronze);
                 Assert.Equal(bronzeBar + "/" + bronzeBar, statusDrone.leagueStarAmount.text);
-                Assert.Equal("plus_one_star", statusDrone.title.text);
+                Assert.Equal(SingletonBase<LocalizationManager>.Instance.GetString("plus_one_star"), statusDrone.title.text);
 
                 statusDrone.ShowRewardChests();
                 run.Frames(1);
@@ -93,7 +93,7 @@ namespace Tests
                     return;
                 GameObject drone = drones.EnterMenuItem(DroneMenuHandler.DroneType.LeagueStarLost, 0);
                 drone.GetComponent<DroneLostStar>().Init(lostStar);
-                Assert.Equal(title, drone.GetComponent<DroneLostStar>().title.text);
+                Assert.Equal(SingletonBase<LocalizationManager>.Instance.GetString(title), drone.GetComponent<DroneLostStar>().title.text);
                 Assert.Equal(league.GetCurrentRankStars() + "/" + league.GetRequiredStars(rank), drone.GetComponent<DroneLostStar>().leagueStarAmount.text);
             }
         }
@@ -114,7 +114,7 @@ namespace Tests
                 Assert.Equal(league.RankMinStars[(int)Ranks.Star] + 2, run.Game.PlayerData.currentLeagueStars);
                 GameObject status = drones.EnterMenuItem(DroneMenuHandler.DroneType.LeagueStatus, 0);
                 run.Frames(1);
-                Assert.Equal("warning_you_cant_earn_stars_offline", status.GetComponent<DroneLeague>().title.text);
+                Assert.Equal(SingletonBase<LocalizationManager>.Instance.GetString("warning_you_cant_earn_stars_offline"), status.GetComponent<DroneLeague>().title.text);
             }
         }
 
@@ -142,7 +142,7 @@ namespace Tests
 
                 run.Frames(1);
                 SeasonEndPopup end = menu.GetComponentInChildren<SeasonEndPopup>();
-                Assert.Equal("you_made_it_to_x_league", end.description.text);
+                Assert.Equal(SingletonBase<LocalizationManager>.Instance.GetFormattedString("you_made_it_to_x_league", "gold"), end.description.text);
                 end.ShowNextPopup();
                 run.Frames(1);
                 SeasonChestPopup chest = menu.GetComponentInChildren<SeasonChestPopup>();
