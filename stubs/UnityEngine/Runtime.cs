@@ -1,7 +1,7 @@
 // Stand-in of the engine's runtime services (Time, Debug, PlayerPrefs, Application, Resources,
 // Screen, Input, SystemInfo): not the engine. Time moves a fixed step a frame; Debug writes to the
 // console; PlayerPrefs live in a file; Resources read TextAssets from the Resources folder beside
-// the game; Input has nothing pressed.
+// the game; Input has nothing pressed but the keys a test presses, each down for one frame.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -166,13 +166,20 @@ namespace UnityEngine
 
         static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml" };
 
-        // Only text assets are here: the art is not.
+        // The art's prefabs are not here: a test places the ones it builds (kept inactive, as assets are).
+        static readonly Dictionary<string, Object> placed = new Dictionary<string, Object>();
+
+        public static void PlaceForTest(string path, Object asset) { placed[path] = asset; }
+
+        // Text assets from the folder, and what a test placed.
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
         public static Object Load(string path, Type type)
         {
+            Object asset;
+            if (placed.TryGetValue(path, out asset) && asset && type.IsInstanceOfType(asset)) return asset;
             if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
             string file = textExtensions.Select(e => Path.Combine(Root, path) + e).FirstOrDefault(File.Exists);
             return file == null ? null : TextAsset.FromFile(file);
@@ -181,7 +188,8 @@ namespace UnityEngine
         public static T[] LoadAll<T>(string path) where T : Object
         {
             string dir = Path.Combine(Root, path);
-            if (!typeof(T).IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return new T[0];
+            T[] assets = placed.Where(p => p.Key.StartsWith(path + "/") && p.Value && p.Value is T).OrderBy(p => p.Key, StringComparer.Ordinal).Select(p => (T)p.Value).ToArray();
+            if (!typeof(T).IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return assets;
             return Directory.GetFiles(dir).Where(f => textExtensions.Contains(Path.GetExtension(f))).OrderBy(f => f, StringComparer.Ordinal)
                 .Select(f => (T)(Object)TextAsset.FromFile(f)).ToArray();
         }
@@ -232,7 +240,22 @@ namespace UnityEngine
         public static float GetAxis(string axisName) { return 0f; }
         public static bool GetButton(string buttonName) { return false; }
         public static bool GetButtonDown(string buttonName) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+
+        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+
+        // A test's key press: the key is down during the next frame.
+        public static void PressKeyForTest(KeyCode key)
+        {
+            if (keysDown.Count == 0) EngineLoop.FrameEnded += ReleaseKeys;
+            keysDown.Add(key);
+        }
+
+        static void ReleaseKeys()
+        {
+            keysDown.Clear();
+            EngineLoop.FrameEnded -= ReleaseKeys;
+        }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
     }
