@@ -71,12 +71,14 @@ namespace UnityEngine
             if (FrameEnded != null) FrameEnded();
         }
 
-        // OnApplicationQuit on every behaviour, then every object is destroyed and PlayerPrefs written.
+        // OnApplicationQuit on every behaviour, then every object is destroyed and PlayerPrefs written;
+        // the next start runs at the normal time scale, as a new process of the engine does.
         static void Quit()
         {
             foreach (MonoBehaviour b in Object.Live<MonoBehaviour>()) if (!b.destroyed) Message(b, "OnApplicationQuit");
             foreach (GameObject g in Object.Live<GameObject>()) if (!g.destroyed && g.transform.parent == null) g.DestroyNow();
             PlayerPrefs.Flush();
+            Time.timeScale = 1f;
         }
 
         /// <summary>Sends OnApplicationPause(paused) to every active behaviour, as the engine does when the app is paused or resumed.</summary>
