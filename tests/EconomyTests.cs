@@ -396,7 +396,7 @@ namespace Tests
                 run.Frames(60);
                 Assert.Equal(new[] { "upgradepoint3_5", "upgradepoint3_5", "upgradepoint3_5" }, Reels(machine));
                 Assert.True(machine.winPopup.activeSelf);
-                Assert.Equal("x_upgrade_points!", machine.winPopupText.text);
+                Assert.Equal(SingletonBase<LocalizationManager>.Instance.GetFormattedString("x_upgrade_points", "3") + "!", machine.winPopupText.text);
                 Assert.Equal("upgradepoint3_5", machine.winPopupImage.sprite.name);
                 Assert.False(machine.winPopup.GetComponent<WinPopUpScript>().isCarOrLevel);
                 Assert.Equal(4f, machine.winPopup.GetComponent<Animator>().speed);
@@ -451,7 +451,7 @@ namespace Tests
                         int won = data.coins - 100;
                         Assert.True(won == 50 || won == 75, "won " + won);
                         Assert.Equal("coins" + won, machine.winPopupImage.sprite.name);
-                        Assert.Equal("x_coins!", machine.winPopupText.text);
+                        Assert.Equal(SingletonBase<LocalizationManager>.Instance.GetFormattedString("x_coins", won.ToString()) + "!", machine.winPopupText.text);
                         Assert.Contains("Income:Income from casino = " + won, console.Text);
                         // The meter flies the won coins in.
                         Assert.True(canvas.Handler.coinMeter.GetComponentInChildren<ParticleSystem>().isPlaying);
@@ -483,7 +483,7 @@ namespace Tests
                 Assert.False(machine.ButtonDisabler.activeSelf);
                 Popup popup = canvas.Shown;
                 Assert.True(popup.gameObject.activeSelf);
-                Assert.Equal("not_enough_coins", popup.titleObj.GetComponent<Text>().text);
+                Assert.Equal(SingletonBase<LocalizationManager>.Instance.GetString("not_enough_coins"), popup.titleObj.GetComponent<Text>().text);
 
                 popup.button2Obj.GetComponent<Button>().onClick.Invoke();
                 run.Frames(1);
@@ -596,7 +596,7 @@ namespace Tests
                 menu.OnClickIncreseHandling();
                 run.Frames(1);
                 Assert.Equal("0/2", menu.handlingLevel.text);
-                Assert.Equal("out_of_upgrade", canvas.Shown.titleObj.GetComponent<Text>().text);
+                Assert.Equal(SingletonBase<LocalizationManager>.Instance.GetString("out_of_upgrade"), canvas.Shown.titleObj.GetComponent<Text>().text);
                 Assert.Equal(3, run.Game.PlayerData.statistics.upgradePointsUsed);
 
                 run.Frames(3 * 60);
@@ -760,7 +760,7 @@ namespace Tests
                 Assert.True(popup.extraText1.activeSelf);
                 Assert.Equal("car_name_4", popup.extraText1.GetComponent<Text>().text);
                 Assert.Equal("car4_blue_built", popup.imageObj.GetComponent<Image>().sprite.name);
-                Assert.Equal("you_got", popup.titleObj.GetComponent<Text>().text);
+                Assert.Equal(SingletonBase<LocalizationManager>.Instance.GetString("you_got"), popup.titleObj.GetComponent<Text>().text);
 
                 popup.button1Obj.GetComponent<Button>().onClick.Invoke();
                 run.Frames(1);
