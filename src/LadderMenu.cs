@@ -205,7 +205,7 @@ public class LadderMenu : MenuScreenBase
 		{
 			if (ts.Minutes == 1)
 			{
-				return SingletonBase<LocalizationManager>.Instance.GetString("ends_in") + " 1  " + SingletonBase<LocalizationManager>.Instance.GetString("minute");
+				return SingletonBase<LocalizationManager>.Instance.GetString("ends_in") + " 1 " + SingletonBase<LocalizationManager>.Instance.GetString("minute");
 			}
 			return SingletonBase<LocalizationManager>.Instance.GetString("ends_in") + " " + ts.Minutes + " " + SingletonBase<LocalizationManager>.Instance.GetString("minutes");
 		}

@@ -516,7 +516,7 @@ public class LadderScrollView : ScrollRect
 					if(!SingletonBase<FacebookManager>.Instance.isLoggedIn)
 					{
 						fbbuttonlogin.gameObject.SetActive(true);
-						OnBoardingBubble3.GetComponentInChildren<Text>().text = SingletonBase<LocalizationManager>.Instance.GetString(facebookBubbleKey);
+						OnBoardingBubble3.GetComponentInChildren<Text>(true).text = SingletonBase<LocalizationManager>.Instance.GetString(facebookBubbleKey);
 						OnBoardingBubble3.SetActive(true);
 						fbbuttonlogin.GetComponent<Animator>().enabled = true;
 						MoveTowards(OnBoardingBubble3);
