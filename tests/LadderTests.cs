@@ -221,8 +221,8 @@ namespace Tests
 
                 Assert.Equal(new[] { false, true, true, false, true, false, false }, menu.Titles.Select(t => t.activeSelf));
                 Assert.Equal(new[] { true, false, false }, menu.Flags.Select(f => f.activeSelf));
-                Assert.Equal("season_placings", menu.Title.text);
-                Assert.StartsWith("ends_in ", menu.SeasonEndsIn.text);
+                Assert.Equal(SingletonBase<LocalizationManager>.Instance.GetFormattedString("season_placings", SingletonBase<LeagueManager>.Instance.CurrentSeason.ToString()), menu.Title.text);
+                Assert.StartsWith(SingletonBase<LocalizationManager>.Instance.GetString("ends_in") + " ", menu.SeasonEndsIn.text);
                 Assert.True(menu.LadderView.horizontal);
                 Assert.True(menu.GetComponentInParent<MenuHandler>().Sidebar.activeSelf);
 
@@ -263,9 +263,9 @@ namespace Tests
 
         // The season's countdown shows only its largest unit, in the singular for one, and nothing once it is over.
         [Theory]
-        [InlineData(29 * 60, "ends_in 1 day")]
-        [InlineData(3 * 60 + 30, "ends_in 3 hours")]
-        [InlineData(1, "ends_in 1 minute")]
+        [InlineData(29 * 60, "Ends in 1 day")]
+        [InlineData(3 * 60 + 30, "Ends in 3 hours")]
+        [InlineData(1, "Ends in 1 minute")]
         [InlineData(-60, "")]
         public void TheSeasonsCountdownShowsItsLargestUnit(int minutesLeft, string shown)
         {
@@ -311,7 +311,7 @@ namespace Tests
                 FacebookLoginButtonV2 login = menu.Contents.GetComponentsInChildren<FacebookLoginButtonV2>(true).Single();
                 Assert.False(menu.OnBoardingBubble2.activeSelf);
                 Assert.True(menu.OnBoardingBubble3.activeSelf);
-                Assert.Contains(menu.OnBoardingBubble3.GetComponentInChildren<Text>().text, new[] { "connect_to_facebook_to_challenge", "log_in_to_facebook_to_share" });
+                Assert.Contains(menu.OnBoardingBubble3.GetComponentInChildren<Text>().text, new[] { SingletonBase<LocalizationManager>.Instance.GetString("connect_to_facebook_to_challenge"), SingletonBase<LocalizationManager>.Instance.GetString("log_in_to_facebook_to_share") });
                 Assert.True(login.gameObject.activeSelf);
 
                 if (signIn)
