@@ -82,6 +82,7 @@ public class AnalyticsManager : SingletonBase<AnalyticsManager>
         // Firebase is added first, so it always receives an event before GameAnalytics does.
         _analytics.Add(_firebaseWrapper);
         _analytics.Add(_gaWrapper);
+        new AppsflyerManager().Initialize();
 	}
 
 	#region Wrappers

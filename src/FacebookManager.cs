@@ -706,10 +706,12 @@ public class FacebookManager : SingletonBase<FacebookManager> {
 	}
 
 	private void CallBack(IAppRequestResult result) {
-		// Any non-null result counts as success; only the last recipient id gets the send time
-		// stamp.
-		if(frd != null) { frd(result != null); }
+		// A cancelled or failed request is reported as failure and not counted; only the last
+		// recipient id gets the send time stamp.
+		bool sent = result != null && result.Error == null && !result.Cancelled;
+		if(frd != null) { frd(sent); }
 		frd = null;
+		if(!sent) { return; }
 
 		string toID = string.Empty;
 		if(result != null && result.To != null) {
