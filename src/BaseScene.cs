@@ -446,7 +446,8 @@ public class BaseScene : MonoBehaviour {
     }
 
     protected virtual void Update() {
-        if (_gman.matchSettings.gameMode == GameMode.Classic) {
+        // A networked classic match (MultiplayerScene) plays its rounds by the classic rules.
+        if (_gman.matchSettings.gameMode == GameMode.Classic || _gman.matchSettings.gameMode == GameMode.Multiplayer && _gman.multiplayerSettings.multiplayerMode == GameManager.MultiplayerMode.Normal) {
             UpdateClassic();
         } else if (_gman.matchSettings.gameMode == GameMode.Football) {
             UpdateFootball();

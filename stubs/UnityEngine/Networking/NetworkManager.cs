@@ -2,7 +2,8 @@
 // NetworkManagerHUD: not the engine. StartHost runs the server and its own local client in this
 // process and calls the lobby's callbacks in the order a host with one player meets them;
 // StartClient reaches no one (nothing leaves this machine) and ends in the client's disconnect
-// callback at the end of the frame. Scenes are not loaded here: a scene change records
+// callback at the end of the frame; a test's ConnectClientForTest joins another device's client to
+// the host. Scenes are not loaded here: a scene change records
 // networkSceneName and calls the callbacks. At quit the networking ends without callbacks.
 using System;
 using System.Collections.Generic;
@@ -82,6 +83,23 @@ namespace UnityEngine.Networking
             };
             EngineLoop.FrameEnded += failed;
             return client;
+        }
+
+        /// <summary>
+        /// Test hook: a client on another device joins this host (a test plays both sides in one
+        /// process). The server accepts its connection and adds its player, as the client's request
+        /// does; returns the connection, or null when no server runs.
+        /// </summary>
+        public NetworkConnection ConnectClientForTest()
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("NetworkManager: no server runs; a client cannot join.");
+                return null;
+            }
+            NetworkConnection conn = NetworkServer.Accept();
+            ServerAddPlayer(conn);
+            return conn;
         }
 
         public void StopHost()

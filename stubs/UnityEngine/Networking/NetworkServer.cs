@@ -53,6 +53,14 @@ namespace UnityEngine.Networking
             return local;
         }
 
+        /// <summary>A client's connection accepted: it takes the next connection id.</summary>
+        internal static NetworkConnection Accept()
+        {
+            var conn = new NetworkConnection(conns.Count);
+            conns.Add(conn);
+            return conn;
+        }
+
         /// <summary>Ends the server: every object it spawned that still lives is destroyed.</summary>
         internal static void Shutdown()
         {

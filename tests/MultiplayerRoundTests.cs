@@ -1,0 +1,439 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.Networking;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The networked match's rounds, run on the host with both players in this process: the host's
+    /// own player, and the player of another device's client that joins the lobby as the engine
+    /// adds it on the host. What the client's device sends (its commands) is delivered to the
+    /// host's copy of its player as the engine delivers it.
+    /// </summary>
+    public class MultiplayerRoundTests
+    {
+        // The art's prefabs the match loads from Resources: built here, kept inactive as assets are.
+        static GameObject shelf;
+
+        static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name, components);
+            go.transform.SetParent(parent.transform);
+            return go;
+        }
+
+        static GameObject Prefab(string path, GameObject prefab)
+        {
+            prefab.transform.SetParent(shelf.transform);
+            Resources.PlaceForTest(path, prefab);
+            return prefab;
+        }
+
+        static Sprite Sprite(string name)
+        {
+            var sprite = UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            sprite.name = name;
+            return sprite;
+        }
+
+        static void Car(int id)
+        {
+            var car = new GameObject("Car" + id);
+            car.SetActive(false);
+            var behaviour = car.AddComponent<CarBehavior>();
+            behaviour.id = id;
+            behaviour.size = 1;
+            behaviour.defaultHelmet = id;
+            behaviour.unlockedBy = Utils.UnlockedBy.SlotMachine;
+            var body = Child(car, "Body", typeof(Rigidbody2D));
+            body.tag = "Body";
+            body.AddComponent<SpriteRenderer>().sprite = Sprite("car" + id + "_blue");
+            var helmet = Child(car, "Helmet", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(HelmetBehavior));
+            helmet.tag = "Helmet";
+            var tyre = Child(car, "Tyre", typeof(Rigidbody2D));
+            tyre.tag = "Tyre";
+            tyre.AddComponent<CircleCollider2D>().sharedMaterial = new PhysicsMaterial2D();
+            tyre.AddComponent<TyreBehaviour>();
+            car.SetActive(true);
+            Prefab("Cars/Car" + id, car);
+            var effects = new GameObject("Car" + id, typeof(CarEffectObjects));
+            effects.GetComponent<CarEffectObjects>().HeadLights = Child(effects, "HeadLights");
+            Prefab("CarsActual/Car" + id, effects);
+        }
+
+        // An arena with its spawns, spikes for sudden death and a level object the network keeps in step.
+        static void Level(int id, Utils.LevelTheme theme, NetworkTag.eTag tagged)
+        {
+            var level = new GameObject("Level" + id);
+            var arena = level.AddComponent<Arena>();
+            arena.id = id;
+            arena.theme = theme;
+            arena.allowedInMultiplayer = true;
+            arena.unlockedBy = Utils.UnlockedBy.SlotMachine;
+            arena.suddenDeathTypes = new[] { Utils.SuddenDeathType.Spikes };
+            arena.overrideSuddenDeathTime = true;
+            arena.suddenDeathTime = 30f;
+            Child(level, "Spawn1").transform.position = new Vector3(-100, 0, 0);
+            Child(level, "Spawn2").transform.position = new Vector3(100, 0, 0);
+            Child(level, "Networked" + tagged, typeof(Rigidbody2D), typeof(NetworkTag)).GetComponent<NetworkTag>().SetTag(tagged);
+            Prefab("Levels/Level" + id, level);
+            Prefab("LevelsActual/Level" + id, Pitch(id));
+        }
+
+        // The pitch the arena's actual part holds: its score counter with both goals and the ball launcher.
+        static GameObject Pitch(int id)
+        {
+            var level = new GameObject("Level" + id);
+            var pitch = Child(level, "Pitch");
+            pitch.SetActive(false);
+            var counter = pitch.AddComponent<ScoreCounter>();
+            counter.redGoal = Child(pitch, "NewGoalRed", typeof(Animator));
+            Child(Child(counter.redGoal, "Goal"), "Goal1", typeof(BoxCollider2D), typeof(FootballGoal));
+            counter.blueGoal = Child(pitch, "NewGoalBlue", typeof(Animator));
+            Child(Child(counter.blueGoal, "Goal"), "Goal2", typeof(BoxCollider2D), typeof(FootballGoal));
+            counter.ballLauncher = Child(pitch, "BallLauncher", typeof(Animator));
+            var launcher = counter.ballLauncher.AddComponent<BallLauncher>();
+            launcher.LaunchPositionObject = Child(counter.ballLauncher, "LaunchPosition");
+            var screen = Child(Child(counter.ballLauncher, "base"), "Screen", typeof(SpriteRenderer));
+            for (int i = 0; i < 4; i++) Child(screen.transform.parent.gameObject, "Led", typeof(SpriteRenderer));
+            launcher.point = Child(counter.ballLauncher, "Point");
+            var barrel = Child(launcher.point, "Barrel");
+            Child(barrel, "Cannon", typeof(SpriteRenderer));
+            Child(barrel, "Glow", typeof(SpriteRenderer));
+            counter.ballSpawn = Child(pitch, "BallSpawn");
+            counter.gui = Child(pitch, "Score");
+            counter.text1 = Child(counter.gui, "Text1", typeof(GUIText)).GetComponent<GUIText>();
+            counter.text2 = Child(counter.gui, "Text2", typeof(GUIText)).GetComponent<GUIText>();
+            counter.suddenDeathBalls = new GameObject[0];
+            pitch.SetActive(true);
+            return level;
+        }
+
+        static GameObject Background(string name)
+        {
+            var background = new GameObject(name, typeof(ArenaBackground));
+            background.GetComponent<ArenaBackground>().screenPlaceHolder = Child(background, "Screen");
+            background.GetComponent<ArenaBackground>().crowdOpacity = Child(background, "Crowd").AddComponent<ChildOpacity>();
+            return Prefab("Scene/" + name, background);
+        }
+
+        // The art, the start-up scene's lobby (two players to a match) and the host's own cars and
+        // arenas: car 1 and arena 6.
+        static GameRun Start(GameManager.MultiplayerMode mode)
+        {
+            shelf = new GameObject("Assets");
+            shelf.SetActive(false);
+            UnityEngine.Object.DontDestroyOnLoad(shelf);
+            Car(1);
+            Car(2);
+            Level(6, Utils.LevelTheme.Default, NetworkTag.eTag.Windmill);
+            Level(7, Utils.LevelTheme.Default, NetworkTag.eTag.Windmill);
+            Level(94, Utils.LevelTheme.Football, NetworkTag.eTag.Football);
+            var bg = new GameObject("BgScreen");
+            Child(bg, "BgScreenCamera", typeof(Camera), typeof(BgScreen));
+            Prefab("Scene/BgScreen", bg);
+            Background("ArenaBackground");
+            Background("ArenaBackgroundFootball");
+            var ball = new GameObject("Ball", typeof(Rigidbody2D), typeof(CircleCollider2D));
+            ball.tag = "Football";
+            ball.AddComponent<Football>()._BallType = Football.BallType.Classic;
+            Prefab("Balls/Ball", ball);
+            Prefab("Effects/TyreDust", new GameObject("TyreDust", typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
+            Prefab("Effects/HelmetHit", new GameObject("HelmetHit", typeof(ParticleSystem)));
+            Prefab("SceneObjects/ThisIsYou", new GameObject("ThisIsYou", typeof(MeshRenderer), typeof(TextMesh)));
+            Prefab("Sudden Death Prefabs/Spikes", new GameObject("Spikes"));
+            Resources.PlaceForTest("AudioMixer1", AudioMixer.CreateForTest("Ambient", "FX", "CarEngine"));
+            var run = new GameRun();
+            SingletonBase<MatchSettingsManager>.Instance.Balls = new[] { ball.GetComponent<Football>() };
+            // The start-up scene's asset manager with its sprites: the helmets and the cars' red sprites.
+            UnityEngine.Object.DestroyImmediate(SingletonBase<AssetManager>.Instance.gameObject);
+            var assets = new GameObject("AssetManager");
+            assets.SetActive(false);
+            var helmets = new[] { 1, 2 }.Concat(Enumerable.Range(940, 26));
+            assets.AddComponent<AssetManager>().spriteReferences = helmets.SelectMany(i => new[] { Sprite("helmet" + i + "Blue"), Sprite("helmet" + i + "Red") })
+                .Concat(new[] { Sprite("car1_red"), Sprite("car2_red") }).ToArray();
+            assets.SetActive(true);
+            var manager = (MyNetworkManager)NetworkManager.singleton;
+            manager.lobbyPlayerPrefab = Child(shelf, "LobbyPlayer").AddComponent<LobbyPlayer>();
+            manager.gamePlayerPrefab = Child(shelf, "GamePlayer", typeof(Multiplayer));
+            manager.lobbyScene = "Menu";
+            manager.playScene = "Game";
+            manager.minPlayers = 2;
+            run.Frames(1);
+            run.Game.PlayerData.openCarIds.Clear();
+            run.Game.PlayerData.openCarIds.Add(1);
+            run.Game.PlayerData.openLevelIds.Clear();
+            run.Game.PlayerData.openLevelIds.Add(6);
+            run.Game.multiplayerSettings.multiplayerMode = mode;
+            return run;
+        }
+
+        /// <summary>The match on the host: the players joined and in the play scene, and the scene's objects.</summary>
+        sealed class Match : IDisposable
+        {
+            public readonly GameRun Run;
+            public readonly Multiplayer Host, Client;
+            public readonly BaseScene Scene;
+
+            public Match(GameManager.MultiplayerMode mode = GameManager.MultiplayerMode.Normal)
+            {
+                Run = Start(mode);
+                // This device hosts, as NetworkConnector starts it; its lobby player gets ready.
+                Run.Game.multiplayerSettings.hostID = NetworkManager.singleton.StartHost().connection.connectionId;
+                Run.Frames(1);
+                // The other device's client joins, and its lobby player's ready message arrives.
+                NetworkManager.singleton.ConnectClientForTest();
+                Run.Frames(1);
+                UnityEngine.Object.FindObjectsOfType<LobbyPlayer>().Single(p => !p.isLocalPlayer).SendReadyToBeginMessage();
+                Host = MyNetworkManager.Players[0];
+                Client = MyNetworkManager.ClientPlayers.Single();
+                // The play scene's objects: its camera and the scene manager the loader makes.
+                new GameObject("Main Camera", typeof(Camera), typeof(CameraResizer)).tag = "MainCamera";
+                var sceneManager = new GameObject(Loader.SCENE_MANAGER_NAME);
+                Scene = mode == GameManager.MultiplayerMode.Football ? (BaseScene)sceneManager.AddComponent<MultiplayerFootballScene>() : sceneManager.AddComponent<MultiplayerScene>();
+                Scene.helmetHitEffect = ((GameObject)Resources.Load("Effects/HelmetHit")).GetComponent<ParticleSystem>();
+                Scene.slowmotionSpeed = 0.25f;
+                Scene.newRoundDelay = 0.5f;
+                MultiplayerScene.CountdownTick += Ticked;
+                BaseScene.PlayerScored += Scored;
+                Run.Frames(1);
+            }
+
+            // A command the client's device sent, run on the host's copy of its player as the engine runs it.
+            public void FromClient(string command, params object[] args)
+            {
+                typeof(Multiplayer).GetMethod(command, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Client, args);
+            }
+
+            // The client's player starts on its device and sends what it offers: car 2, its helmet and arena 7.
+            public void ClientStarts()
+            {
+                FromClient("CmdInitialize", new[] { 2 }, new[] { 2 }, new[] { 7 });
+                Run.Frames(1);
+            }
+
+            public void Frames(int n) { Run.Frames(n); }
+
+            public bool Spawned(Component c) { return c.GetComponent<NetworkIdentity>() != null && c.GetComponent<AdvancedSyncTransform>().netId.Value != 0; }
+
+            public void Dispose()
+            {
+                MultiplayerScene.CountdownTick -= Ticked;
+                BaseScene.PlayerScored -= Scored;
+                NetworkManager.singleton.StopHost();
+                MyNetworkManager.disconnectionInfo = new DisconnectionInfo();
+                Run.Dispose();
+            }
+
+            public readonly List<int> Ticks = new List<int>();
+            public readonly List<string> Scores = new List<string>();
+            void Ticked(int secondsLeft) { Ticks.Add(secondsLeft); }
+            void Scored(int player, int score, bool won) { Scores.Add(player + ":" + score + (won ? " won" : "")); }
+
+            // The indicator over this device's car, shown while the countdown runs.
+            public GameObject You;
+
+            // The round as far as its countdown's end: both players started, the client ready for the cars.
+            public void PlayFirstRound()
+            {
+                ClientStarts();
+                FromClient("CmdReadyForCars");
+                Frames(1);
+                You = GameObject.Find("ThisIsYou(Clone)");
+                for (int i = 0; i < 300 && !Ticks.Contains(-1); i++) Frames(1);
+            }
+
+            // A liquid (on the engine, the physics reports it) reaches a player's helmet.
+            public void Drown(int player)
+            {
+                var water = new GameObject("Water", typeof(BoxCollider2D));
+                water.layer = LayerMask.NameToLayer("Water");
+                var helmet = Scene.cars.Single(c => c.GetPlayer() == player).Helmet.GetComponent<HelmetBehavior>();
+                typeof(HelmetBehavior).GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(helmet, new object[] { water.GetComponent<Collider2D>() });
+            }
+        }
+
+        [Fact]
+        public void TheHostPreparesTheRoundOnceTheClientHasStartedAndCountsItDownOnceTheClientIsReady()
+        {
+            using (var match = new Match())
+            {
+                match.Frames(3);
+                Assert.Null(match.Scene.mapScript);
+
+                match.ClientStarts();
+                var scene = (MultiplayerScene)match.Scene;
+                Assert.Contains(scene.mapScript.id, new[] { 6, 7 });
+                Assert.True(scene.mapScript.GetComponentInChildren<SyncTransform>().GetComponent<NetworkIdentity>() != null);
+                Assert.Equal(new[] { 1, 2 }, scene.cars.Select(c => c.id));
+                Assert.Equal(new[] { 1, 2 }, scene.cars.Select(c => c.GetPlayer()));
+                Assert.Equal(new[] { 1, 2 }, scene.cars.Select(c => c.GetHelmetId()));
+                Assert.Equal(new[] { match.Host, match.Client }, scene.cars.Select(c => c.Multiplayer));
+                Assert.Equal(0f, Time.timeScale);
+                match.Frames(2);
+                Assert.DoesNotContain(scene.cars, match.Spawned);
+
+                match.FromClient("CmdReadyForCars");
+                match.Frames(1);
+                Assert.True(scene.cars.All(match.Spawned));
+                Assert.False(match.Client.readyForCars);
+                var you = GameObject.Find("ThisIsYou(Clone)");
+                Assert.True(you.activeSelf);
+                Assert.Equal(scene.cars[0].Helmet.transform.position.x, you.transform.position.x);
+                Assert.Equal(0f, Time.timeScale);
+
+                for (int i = 0; i < 300 && !match.Ticks.Contains(-1); i++) match.Frames(1);
+                Assert.Equal(new[] { 3, 2, 1, 0, -1 }, match.Ticks.Distinct());
+                Assert.Equal(1f, Time.timeScale);
+                Assert.False(you.activeSelf);
+            }
+        }
+
+        // A broken helmet scores for the other player (both at once: a draw); the round ends in slow
+        // motion and, unless the match is won, the next round is prepared for the client again.
+        [Theory]
+        [InlineData(new[] { 2 }, 5, "1:1", false)]
+        [InlineData(new[] { 1 }, 5, "2:1", false)]
+        [InlineData(new[] { 1, 2 }, 5, "0:0", false)]
+        [InlineData(new[] { 2 }, 1, "1:1 won", true)]
+        public void ABrokenHelmetScoresForTheOtherPlayerAndEndsTheRound(int[] broken, int winLimit, string scored, bool matchOver)
+        {
+            using (var match = new Match())
+            {
+                var scene = (MultiplayerScene)match.Scene;
+                scene.winLimit = winLimit;
+                match.PlayFirstRound();
+                var firstCars = scene.cars.ToArray();
+
+                foreach (int player in broken) match.Drown(player);
+                match.Frames(1);
+                Assert.Equal(new[] { scored }, match.Scores);
+                Assert.True(scene.roundOver);
+                Assert.Equal(0.25f, Time.timeScale);
+
+                match.Frames(40);
+                Assert.Equal(!matchOver, firstCars.All(c => c == null));
+                Assert.Equal(!matchOver, !scene.roundOver);
+                if (matchOver) return;
+                Assert.DoesNotContain(scene.cars, match.Spawned);
+                match.FromClient("CmdReadyForCars");
+                match.Frames(1);
+                Assert.True(scene.cars.All(match.Spawned));
+                Assert.Equal(1f, Time.timeScale);
+            }
+        }
+
+        // The client's pause and resume reach the host by its command; once the round is over they are ignored.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheClientsPauseCommandPausesTheHostsRoundUntilItResumes(bool roundOver)
+        {
+            using (var match = new Match())
+            {
+                match.PlayFirstRound();
+                if (roundOver)
+                {
+                    match.Drown(1);
+                    match.Frames(1);
+                }
+                float before = Time.timeScale;
+                var you = match.You;
+
+                match.Client.CallCmdOpponentToggledPause(true);
+                Assert.Equal(roundOver ? before : 0f, Time.timeScale);
+                Assert.Equal(!roundOver, you.activeSelf);
+
+                match.Client.CallCmdOpponentToggledPause(false);
+                Assert.Equal(before, Time.timeScale);
+                Assert.False(you.activeSelf);
+            }
+        }
+
+        // The host watches the client's connection: when nothing arrives from it for over half a
+        // second the game pauses (on the engine the packets of a live client keep it going).
+        [Fact]
+        public void SilenceOnTheClientsConnectionPausesTheHostsGame()
+        {
+            using (var match = new Match())
+            {
+                match.Frames(28);
+                Assert.Equal(1f, Time.timeScale);
+                match.Frames(12);
+                Assert.Equal(0f, Time.timeScale);
+            }
+        }
+
+        // When the round's sudden-death time runs out the host raises the arena's spikes.
+        [Fact]
+        public void WhenTheSuddenDeathTimeRunsOutTheHostsArenaRaisesItsSpikes()
+        {
+            using (var match = new Match())
+            {
+                ((GameObject)Resources.Load("Levels/Level6")).GetComponent<Arena>().suddenDeathTime = 0.2f;
+                ((GameObject)Resources.Load("Levels/Level7")).GetComponent<Arena>().suddenDeathTime = 0.2f;
+                match.PlayFirstRound();
+                var spikes = match.Scene.mapScript.GetComponent<SuddenDeathSpikes>().transform.Find("Spikes(Clone)");
+                float low = spikes.position.y;
+                match.Frames(30);
+                Assert.True(spikes.position.y > low);
+            }
+        }
+
+        // On the client's device (no server runs there) the host player's RPC sets up the round as
+        // the host chose it, with the level's networked objects left to the host's copies, and the
+        // client answers that it is ready for the cars.
+        [Fact]
+        public void TheClientSetsUpTheRoundTheHostsRpcDescribesAndAnswersReady()
+        {
+            using (var run = Start(GameManager.MultiplayerMode.Normal))
+            {
+                run.Game.matchSettings.gameMode = Utils.GameMode.Multiplayer;
+                new GameObject("Main Camera", typeof(Camera), typeof(CameraResizer)).tag = "MainCamera";
+                var scene = new GameObject(Loader.SCENE_MANAGER_NAME).AddComponent<MultiplayerScene>();
+                run.Frames(1);
+                // The client's copy of the host's player (the server spawned it; not this process).
+                var hostPlayer = new GameObject("HostPlayer").AddComponent<Multiplayer>();
+                run.Frames(1);
+                MyNetworkManager.HostPlayer = null;
+
+                hostPlayer.CallRpcPrepareClientForRound(7, true, 2, 1, 2, 1, false);
+                Assert.Equal(new[] { 7, 2, 1, 2, 1 }, new[] { run.Game.matchSettings.level, run.Game.matchSettings.p1Car, run.Game.matchSettings.p2Car, run.Game.matchSettings.p1Helmet, run.Game.matchSettings.p2Helmet });
+                Assert.Equal(7, scene.mapScript.id);
+                Assert.True(scene.LevelMirrored);
+                Assert.Empty(scene.cars);
+                Assert.True(hostPlayer.readyForCars);
+                run.Frames(1);
+                Assert.Null(scene.mapScript.GetComponentInChildren<NetworkTag>());
+            }
+        }
+
+        // The networked football match: each round is set once the client is ready, with the ball
+        // the network keeps in step and the host's cars; play starts at once.
+        [Fact]
+        public void TheHostsFootballRoundStartsOnceTheClientIsReady()
+        {
+            using (var match = new Match(GameManager.MultiplayerMode.Football))
+            {
+                match.Run.Game.matchSettings.level = 94;
+                match.ClientStarts();
+                var scene = match.Scene;
+                Assert.Equal(94, scene.mapScript.id);
+                Assert.True(scene.mapScript.GetComponentInChildren<NetworkTag>().GetComponent<AdvancedSyncTransform>() != null);
+                Assert.Equal(new[] { 1, 2 }, scene.cars.Select(c => c.GetPlayer()));
+                Assert.All(scene.cars, c => Assert.InRange(c.GetHelmetId(), 940, 965));
+                Assert.Equal(0f, Time.timeScale);
+
+                match.FromClient("CmdReadyForCars");
+                match.Frames(1);
+                Assert.True(scene.cars.All(match.Spawned));
+                Assert.Equal(1f, Time.timeScale);
+            }
+        }
+    }
+}
