@@ -11,14 +11,14 @@ namespace Tests
         // The art's prefabs the match loads from Resources: built here, kept inactive as assets are.
         static GameObject shelf;
 
-        static GameObject Prefab(string path, GameObject prefab)
+        internal static GameObject Prefab(string path, GameObject prefab)
         {
             prefab.transform.SetParent(shelf.transform);
             Resources.PlaceForTest(path, prefab);
             return prefab;
         }
 
-        static GameObject Child(GameObject parent, string name, string tag = "Untagged")
+        internal static GameObject Child(GameObject parent, string name, string tag = "Untagged")
         {
             var go = new GameObject(name);
             go.tag = tag;
@@ -26,7 +26,7 @@ namespace Tests
             return go;
         }
 
-        static Sprite Sprite(string name)
+        internal static Sprite Sprite(string name)
         {
             var sprite = UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
             sprite.name = name;
@@ -100,8 +100,9 @@ namespace Tests
             return level;
         }
 
-        // Places the prefabs before the game starts, since GameManager reads its cars and levels as it wakes.
-        static GameRun Start()
+        // Places the prefabs before the game starts, since GameManager reads its cars and levels as it wakes;
+        // the asset manager holds the named sprites too.
+        internal static GameRun Start(params string[] sprites)
         {
             shelf = new GameObject("Assets");
             shelf.SetActive(false);
@@ -131,7 +132,7 @@ namespace Tests
             UnityEngine.Object.DestroyImmediate(SingletonBase<AssetManager>.Instance.gameObject);
             var assets = new GameObject("AssetManager");
             assets.SetActive(false);
-            assets.AddComponent<AssetManager>().spriteReferences = new[] { 1, 2 }.SelectMany(i => new[] { Sprite("helmet" + i + "Blue"), Sprite("helmet" + i + "Red"), Sprite("car" + i + "_red") }).ToArray();
+            assets.AddComponent<AssetManager>().spriteReferences = new[] { 1, 2 }.SelectMany(i => new[] { Sprite("helmet" + i + "Blue"), Sprite("helmet" + i + "Red"), Sprite("car" + i + "_red") }).Concat(sprites.Select(Sprite)).ToArray();
             assets.SetActive(true);
             // The match settings the start-up scene serializes on the game manager.
             if (run.Game.matchSettings == null) run.Game.matchSettings = new GameManager.MatchSettings();
