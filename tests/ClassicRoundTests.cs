@@ -150,6 +150,11 @@ namespace Tests
             Touch(scene.cars.First(c => c.GetPlayer() == player).Helmet.gameObject, water, true);
         }
 
+        static string Localized(string key)
+        {
+            return SingletonBase<LocalizationManager>.Instance.GetString(key);
+        }
+
         static Transform Hazard(BaseScene scene, string name)
         {
             return scene.mapScript.transform.Cast<Transform>().First(t => t.name.StartsWith(name));
@@ -184,7 +189,7 @@ namespace Tests
 
                 var metadata = run.Game.EveryplayManager.metadata;
                 Assert.Equal(new[] { 1, 0, 1 }, new[] { metadata.blueStars, metadata.redStars, metadata.winner });
-                Assert.Equal("blue_scores", ui.GetComponentInChildren<ClassicModeUI>().scoreText.GetComponent<Text>().text);
+                Assert.Equal(Localized("blue_scores"), ui.GetComponentInChildren<ClassicModeUI>().scoreText.GetComponent<Text>().text);
                 Assert.Equal(1, run.Game.PlayerData.statistics.HelmetSmashed);
                 Assert.Equal(difficulty + 1, run.Game.PlayerData.gameDifficulty);
                 Assert.True(scene.roundOver);
@@ -220,7 +225,7 @@ namespace Tests
                 run.Frames(1);
 
                 var metadata = run.Game.EveryplayManager.metadata;
-                Assert.Equal(shown, ui.GetComponentInChildren<ClassicModeUI>().scoreText.GetComponent<Text>().text);
+                Assert.Equal(Localized(shown), ui.GetComponentInChildren<ClassicModeUI>().scoreText.GetComponent<Text>().text);
                 Assert.Equal(new[] { winner, redStars, blueStars }, new[] { metadata.winner, metadata.redStars, metadata.blueStars });
                 Assert.Equal(5 + difficultyChange, run.Game.PlayerData.gameDifficulty);
                 Assert.Equal(p1Hit && p2Hit ? 2 : 1, run.Game.PlayerData.statistics.HelmetSmashed);
@@ -272,7 +277,7 @@ namespace Tests
 
                 var display = ui.GetComponentInChildren<ClassicModeUI>();
                 Assert.True(display.winText.activeSelf);
-                Assert.Equal("blue_wins", display.winText.GetComponent<Text>().text);
+                Assert.Equal(Localized("blue_wins"), display.winText.GetComponent<Text>().text);
                 Assert.Equal(5, run.Game.EveryplayManager.metadata.blueStars);
                 Assert.True(ui.CoinCounter.activeSelf);
                 Assert.False(ui.panel1PControls.activeSelf);
