@@ -34,7 +34,7 @@ namespace Tests
                 Assert.False(backend.Initialized);
                 Assert.Null(run.Game.PlayerData.playfabID);
                 Assert.Empty(run.Game.activeCampaigns);
-                Assert.False(run.Game.ShouldShowCampaign("DriveAhead"));
+                Assert.False(run.Game.ShouldShowCampaign("Spring"));
                 Assert.False(run.Game.ShouldShowWhatsNewVideo());
                 Assert.False(run.Game.ShouldShowYoutubeVideo());
                 Assert.False(run.Game.ShouldShowEveryplayVideo());
@@ -44,10 +44,10 @@ namespace Tests
         // A campaign the backend lists shows where its countries include the player's, or ALL.
         [Theory]
         [InlineData("other", "DE", "DE", false)]
-        [InlineData("DriveAhead", "ALL", null, true)]
-        [InlineData("DriveAhead", "DE", null, false)]
-        [InlineData("DriveAhead", "DE", "DE", true)]
-        [InlineData("DriveAhead", "DE", "US", false)]
+        [InlineData("Spring", "ALL", null, true)]
+        [InlineData("Spring", "DE", null, false)]
+        [InlineData("Spring", "DE", "DE", true)]
+        [InlineData("Spring", "DE", "US", false)]
         public void ACampaignShowsOnlyInItsCountries(string campaign, string country, string playersCountry, bool shown)
         {
             using (var run = new GameRun())
@@ -56,7 +56,7 @@ namespace Tests
                 run.Game.activeCampaigns[campaign] = new HashSet<string> { country };
                 run.Game.PlayerData.countryCode = playersCountry;
 
-                Assert.Equal(shown, run.Game.ShouldShowCampaign("DriveAhead"));
+                Assert.Equal(shown, run.Game.ShouldShowCampaign("Spring"));
             }
         }
 
