@@ -8,18 +8,6 @@ namespace Tests
     /// <summary>The rewarded ads: AdsHelper and its networks against the ad stand-ins, where no ad is ever ready.</summary>
     public class AdsTests
     {
-        // A shop item prefab as the scene holds it: an image with a "Button" that has a "Text" label.
-        static GameObject ItemPrefab(string name, Transform parent)
-        {
-            var prefab = new GameObject(name, typeof(RectTransform), typeof(Image), typeof(IAPButtonHandler));
-            prefab.SetActive(false);
-            prefab.transform.SetParent(parent);
-            var button = new GameObject("Button", typeof(RectTransform), typeof(Image), typeof(Button));
-            button.transform.SetParent(prefab.transform);
-            new GameObject("Text", typeof(RectTransform), typeof(Text)).transform.SetParent(button.transform);
-            return prefab;
-        }
-
         [Fact]
         public void TheShopsAdButtonStaysOffAndItsClickRewardsNothing()
         {
@@ -36,7 +24,7 @@ namespace Tests
                 shop.scrollViewContent = shop.contentRect = content.GetComponent<RectTransform>();
                 shop.descriptionText = new GameObject("Description", typeof(Text)).GetComponent<Text>();
                 shop.descriptionText.transform.SetParent(go.transform);
-                shop.IapButtonPrefab = shop.FacebookButton = shop.TicketButton = ItemPrefab("Item", root.transform);
+                shop.IapButtonPrefab = shop.FacebookButton = shop.TicketButton = ShopTests.ItemPrefab("Item", root.transform);
                 go.SetActive(true);
                 Button adButton = shop.scrollViewContent.GetChild(0).Find("Button").GetComponent<Button>();
                 Assert.False(adButton.interactable);

@@ -9,17 +9,6 @@ namespace Tests
     /// <summary>The backend (PlayfabManager, unavailable here) and what rests on it, and analytics, which only logs.</summary>
     public class BackendTests
     {
-        // What the game writes to the log while the action runs.
-        static string Log(Action action)
-        {
-            TextWriter console = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try { action(); }
-            finally { Console.SetOut(console); }
-            return log.ToString();
-        }
-
         [Fact]
         public void TheBackendLoginFailsAtStartAndNoCampaignVideoOrCrossPromotionIsOffered()
         {
@@ -67,7 +56,7 @@ namespace Tests
             GameRun run = null;
             try
             {
-                log = Log(() => run = new GameRun());
+                log = GameRun.Log(() => run = new GameRun());
             }
             finally
             {
@@ -87,7 +76,7 @@ namespace Tests
                 run.Frames(1);
                 AnalyticsManager analytics = AnalyticsManager.Instance;
 
-                string log = Log(() =>
+                string log = GameRun.Log(() =>
                 {
                     AnalyticsController.Event("Level Selection", new[] { "Game", "Start" }, new Dictionary<string, string> { { "Level", "7" }, { "Car", "3" } });
                     AnalyticsController.Event("Session Income", 12.5f, new[] { "Session" });

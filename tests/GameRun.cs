@@ -32,6 +32,17 @@ namespace Tests
             Player.Program.Start();
         }
 
+        /// <summary>What the game writes to the log while the action runs.</summary>
+        public static string Log(Action action)
+        {
+            TextWriter console = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try { action(); }
+            finally { Console.SetOut(console); }
+            return log.ToString();
+        }
+
         public void Dispose()
         {
             EngineLoop.RunFrames(0);

@@ -11,17 +11,6 @@ namespace Tests
     /// <summary>Video replays (EveryplayManager and the replay queries; recording is not supported here) and the promotions.</summary>
     public class ReplayTests
     {
-        // What the game writes to the log while the action runs.
-        static string Log(Action action)
-        {
-            TextWriter console = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try { action(); }
-            finally { Console.SetOut(console); }
-            return log.ToString();
-        }
-
         static GameObject Child(GameObject parent, string name)
         {
             var go = new GameObject(name);
@@ -42,7 +31,7 @@ namespace Tests
                 var scene = new GameObject(Loader.SCENE_MANAGER_NAME, typeof(BaseScene));
                 var drone = new GameObject("Drone").AddComponent<DroneReplay>();
 
-                string log = Log(drone.WatchReplay);
+                string log = GameRun.Log(drone.WatchReplay);
 
                 Assert.Contains("GameAnalytics design event: Game:Replay Selected", log);
                 Assert.DoesNotContain("Everyplay: no recording to play", log);

@@ -14,7 +14,7 @@ namespace Tests
         const string Coins850 = "sku_850_coin_bundle";
 
         // A shop item prefab as the scene holds it: an image with a "Button" that has a "Text" label.
-        static GameObject ItemPrefab(string name, Transform parent)
+        internal static GameObject ItemPrefab(string name, Transform parent)
         {
             var prefab = new GameObject(name, typeof(RectTransform), typeof(Image), typeof(IAPButtonHandler));
             prefab.SetActive(false);

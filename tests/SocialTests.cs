@@ -11,17 +11,6 @@ namespace Tests
     /// <summary>Social sign-in (Facebook), achievements and leaderboards against their stand-ins, where sign-in is refused.</summary>
     public class SocialTests
     {
-        // What the game writes to the log while the action runs.
-        static string Log(Action action)
-        {
-            TextWriter console = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try { action(); }
-            finally { Console.SetOut(console); }
-            return log.ToString();
-        }
-
         static int Count(string log, string line) { return log.Split('\n').Count(l => l.Contains(line)); }
 
         static T Child<T>(GameObject parent, string name) where T : Component
@@ -52,7 +41,7 @@ namespace Tests
                 string logIn = LocalizationManager.Instance.GetString("log_in");
                 Assert.Equal(logIn, button.text.text);
 
-                string log = Log(() =>
+                string log = GameRun.Log(() =>
                 {
                     button.OnClickLogin();
                     run.Frames(2);
@@ -232,7 +221,7 @@ namespace Tests
         public void AchievementsAreNotReportedWhileThePlatformRefusesTheSignIn()
         {
             var achievements = new AchievementManager();
-            string log = Log(() =>
+            string log = GameRun.Log(() =>
             {
                 achievements.Initialize();
                 achievements.CompleteAchievementType(AchievementManager.AchievementType.WinSoccerGames, 10);
