@@ -15,7 +15,7 @@ namespace Tests
     {
         // ---- the scene's objects, made as the match scene and the arena prefab would hold them ----
 
-        static GameObject Child(GameObject parent, string name, params Type[] components)
+        internal static GameObject Child(GameObject parent, string name, params Type[] components)
         {
             var go = new GameObject(name, components);
             go.transform.SetParent(parent.transform);
@@ -40,7 +40,7 @@ namespace Tests
         }
 
         /// <summary>The match scene with its game screen, the arena with its pitch, and the balls of every sport.</summary>
-        sealed class Match
+        internal sealed class Match
         {
             public GameManager Game;
             public FootballScene Scene;
@@ -67,50 +67,8 @@ namespace Tests
 
                 MakeBallPrefabs();
 
-                // The game screen.
-                var canvas = new GameObject("GameCanvas");
-                canvas.SetActive(false);
-                UI = canvas.AddComponent<GameUI>();
-                canvas.AddComponent<CanvasScaler>();
-                UI.panel1PControls = Child(canvas, "Panel1P");
-                UI.panel2PControls = Child(canvas, "Panel2P");
-                UI.panelPauseMenu = Child(canvas, "Pause");
-                UI.panelGameOverMenu = Child(canvas, "GameOver");
-                UI.FPSCounter = Child(canvas, "FPS");
-                UI.CoinCounter = Child(canvas, "Coins");
-                var coins = UI.CoinCounter.AddComponent<CoinCounter>();
-                coins.Button = Child(UI.CoinCounter, "Button", typeof(Image));
-                Child(coins.Button, "Click", typeof(Button));
-                coins.Button2 = Child(UI.CoinCounter, "Button2", typeof(Image));
-                Child(coins.Button2, "Click", typeof(Button));
-                coins.glow = Child(UI.CoinCounter, "Glow");
-                coins.exclamationMarkBubble = Child(UI.CoinCounter, "Bubble");
-                UI.skipMissionButton = Child(canvas, "Skip");
-                UI.GoalMenu = Child(canvas, "GoalMenu");
-                UI.GoalMenu.SetActive(false);
-                Child(UI.GoalMenu, "GoalText", typeof(Text), typeof(LocalizedLabel));
-                Child(UI.GoalMenu, "WatchReplayText", typeof(Text));
-                Child(Child(UI.GoalMenu, "Buttons"), "WatchReplay");
-                var hud = Child(canvas, "Hud");
-                UI._hudUiScript = hud.AddComponent<SportsHudScript>();
-                UI._hudUiScript.timeContainer = Child(hud, "TimeContainer", typeof(Image)).GetComponent<Image>();
-                UI._hudUiScript.collectContainer = Child(hud, "CollectContainer", typeof(Image)).GetComponent<Image>();
-                UI._hudUiScript.timeText = Child(hud, "Time", typeof(Text), typeof(Shadow)).GetComponent<Text>();
-                UI._hudUiScript.CollectCounter = Child(hud, "Collected", typeof(Text)).GetComponent<Text>();
-                UI._hudUiScript.timeDescriptionText = Child(hud, "TimeDescription", typeof(Text)).GetComponent<Text>();
-                UI._hudUiScript.pauseText = Child(hud, "PauseText", typeof(Text));
-                UI.panelFootballModeUI = Child(canvas, "FootballModeUI", typeof(Animator));
-                ModeUI = UI.panelFootballModeUI.AddComponent<FootballModeUI>();
-                ModeUI.scoreText = Child(UI.panelFootballModeUI, "ScoreText", typeof(Text));
-                ModeUI.winText = Child(UI.panelFootballModeUI, "WinText", typeof(Text));
-                ModeUI.fadeScreen = Child(UI.panelFootballModeUI, "Fade");
-                ModeUI.redSpinner = Child(UI.panelFootballModeUI, "RedSpinner", typeof(SpriteRenderer));
-                ModeUI.blueSpinner = Child(UI.panelFootballModeUI, "BlueSpinner", typeof(SpriteRenderer));
-                ModeUI.p1BlancStars = Stars(UI.panelFootballModeUI, "P1GrayStars", false);
-                ModeUI.p1ScoreStars = Stars(UI.panelFootballModeUI, "P1Stars", true);
-                ModeUI.p2BlancStars = Stars(UI.panelFootballModeUI, "P2GrayStars", false);
-                ModeUI.p2ScoreStars = Stars(UI.panelFootballModeUI, "P2Stars", true);
-                canvas.SetActive(true);
+                UI = GameScreen();
+                ModeUI = UI.panelFootballModeUI.GetComponent<FootballModeUI>();
 
                 // The scene's camera.
                 var camera = new GameObject("Main Camera", typeof(Camera), typeof(CameraResizer), typeof(NormalTimeOnQuit));
@@ -159,6 +117,56 @@ namespace Tests
                 typeof(BaseScene).GetField("_scoreCounter", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Scene, Counter);
             }
 
+            /// <summary>The match scene's game screen: GameUI with the sports HUD, the goal menu and the football score display.</summary>
+            internal static GameUI GameScreen()
+            {
+                // The game screen.
+                var canvas = new GameObject("GameCanvas");
+                canvas.SetActive(false);
+                var UI = canvas.AddComponent<GameUI>();
+                canvas.AddComponent<CanvasScaler>();
+                UI.panel1PControls = Child(canvas, "Panel1P");
+                UI.panel2PControls = Child(canvas, "Panel2P");
+                UI.panelPauseMenu = Child(canvas, "Pause");
+                UI.panelGameOverMenu = Child(canvas, "GameOver");
+                UI.FPSCounter = Child(canvas, "FPS");
+                UI.CoinCounter = Child(canvas, "Coins");
+                var coins = UI.CoinCounter.AddComponent<CoinCounter>();
+                coins.Button = Child(UI.CoinCounter, "Button", typeof(Image));
+                Child(coins.Button, "Click", typeof(Button));
+                coins.Button2 = Child(UI.CoinCounter, "Button2", typeof(Image));
+                Child(coins.Button2, "Click", typeof(Button));
+                coins.glow = Child(UI.CoinCounter, "Glow");
+                coins.exclamationMarkBubble = Child(UI.CoinCounter, "Bubble");
+                UI.skipMissionButton = Child(canvas, "Skip");
+                UI.GoalMenu = Child(canvas, "GoalMenu");
+                UI.GoalMenu.SetActive(false);
+                Child(UI.GoalMenu, "GoalText", typeof(Text), typeof(LocalizedLabel));
+                Child(UI.GoalMenu, "WatchReplayText", typeof(Text));
+                Child(Child(UI.GoalMenu, "Buttons"), "WatchReplay");
+                var hud = Child(canvas, "Hud");
+                UI._hudUiScript = hud.AddComponent<SportsHudScript>();
+                UI._hudUiScript.timeContainer = Child(hud, "TimeContainer", typeof(Image)).GetComponent<Image>();
+                UI._hudUiScript.collectContainer = Child(hud, "CollectContainer", typeof(Image)).GetComponent<Image>();
+                UI._hudUiScript.timeText = Child(hud, "Time", typeof(Text), typeof(Shadow)).GetComponent<Text>();
+                UI._hudUiScript.CollectCounter = Child(hud, "Collected", typeof(Text)).GetComponent<Text>();
+                UI._hudUiScript.timeDescriptionText = Child(hud, "TimeDescription", typeof(Text)).GetComponent<Text>();
+                UI._hudUiScript.pauseText = Child(hud, "PauseText", typeof(Text));
+                UI.panelFootballModeUI = Child(canvas, "FootballModeUI", typeof(Animator));
+                var ModeUI = UI.panelFootballModeUI.AddComponent<FootballModeUI>();
+                ModeUI.scoreText = Child(UI.panelFootballModeUI, "ScoreText", typeof(Text));
+                ModeUI.winText = Child(UI.panelFootballModeUI, "WinText", typeof(Text));
+                ModeUI.fadeScreen = Child(UI.panelFootballModeUI, "Fade");
+                ModeUI.redSpinner = Child(UI.panelFootballModeUI, "RedSpinner", typeof(SpriteRenderer));
+                ModeUI.blueSpinner = Child(UI.panelFootballModeUI, "BlueSpinner", typeof(SpriteRenderer));
+                ModeUI.p1BlancStars = Stars(UI.panelFootballModeUI, "P1GrayStars", false);
+                ModeUI.p1ScoreStars = Stars(UI.panelFootballModeUI, "P1Stars", true);
+                ModeUI.p2BlancStars = Stars(UI.panelFootballModeUI, "P2GrayStars", false);
+                ModeUI.p2ScoreStars = Stars(UI.panelFootballModeUI, "P2Stars", true);
+                canvas.SetActive(true);
+                return UI;
+            }
+
             static GameObject[] Stars(GameObject parent, string name, bool animated)
             {
                 var row = Child(parent, name, typeof(RectTransform));
@@ -169,7 +177,7 @@ namespace Tests
             }
 
             // The balls of every sport, as the match settings manager's list holds them.
-            void MakeBallPrefabs()
+            internal static void MakeBallPrefabs()
             {
                 var prefabs = new GameObject("BallPrefabs");
                 prefabs.SetActive(false);

@@ -188,7 +188,7 @@ namespace UnityEngine
         public static T[] LoadAll<T>(string path) where T : Object
         {
             string dir = Path.Combine(Root, path);
-            T[] assets = placed.Where(p => p.Key.StartsWith(path + "/") && p.Value && p.Value is T).OrderBy(p => p.Key, StringComparer.Ordinal).Select(p => (T)p.Value).ToArray();
+            T[] assets = placed.Where(p => p.Key.StartsWith(path.TrimEnd('/') + "/") && p.Value && p.Value is T).OrderBy(p => p.Key, StringComparer.Ordinal).Select(p => (T)p.Value).ToArray();
             if (!typeof(T).IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return assets;
             return Directory.GetFiles(dir).Where(f => textExtensions.Contains(Path.GetExtension(f))).OrderBy(f => f, StringComparer.Ordinal)
                 .Select(f => (T)(Object)TextAsset.FromFile(f)).ToArray();
