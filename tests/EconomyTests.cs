@@ -23,7 +23,7 @@ namespace Tests
         }
 
         /// <summary>The cars of the build's Resources/Cars folder, ids 1..n; the game loads them as it starts.</summary>
-        static void CarPrefabs(params UnlockedBy[] ways)
+        internal static void CarPrefabs(params UnlockedBy[] ways)
         {
             for (int i = 0; i < ways.Length; i++)
             {
@@ -41,7 +41,7 @@ namespace Tests
             }
         }
 
-        static void LevelPrefabs(params int[] idsBySlotMachine)
+        internal static void LevelPrefabs(params int[] idsBySlotMachine)
         {
             foreach (int id in idsBySlotMachine)
             {

@@ -13,7 +13,7 @@ namespace Tests
         // The menu scene's objects: the canvas with the MenuHandler, its screens, the sidebar, the
         // onboarding layer, the event system and the coin meter. Built inactive, then opened at once,
         // as a scene loads.
-        sealed class MenuScene
+        internal sealed class MenuScene
         {
             public readonly GameObject Root = new GameObject("Canvas");
             public readonly MenuHandler Handler;
@@ -100,14 +100,14 @@ namespace Tests
             script.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(script, null);
         }
 
-        static void FinishTransition(GameObject from, GameObject to)
+        internal static void FinishTransition(GameObject from, GameObject to)
         {
             AnimationEvent(to, "InTransitionFinished");
             AnimationEvent(from, "OutTransitionFinished");
         }
 
         // The sprite list the scene's AssetManager holds (the start-up one has none: no art here).
-        static void Art(params string[] spriteNames)
+        internal static void Art(params string[] spriteNames)
         {
             UnityEngine.Object.DestroyImmediate(AssetManager.Instance.gameObject);
             var go = new GameObject("AssetManager");
@@ -123,7 +123,7 @@ namespace Tests
         }
 
         // A popup prefab as the scene holds it: its own canvas, a title, a description and two buttons.
-        static GameObject PopupPrefab<T>(MenuScene scene, string name) where T : PopupBase
+        internal static GameObject PopupPrefab<T>(MenuScene scene, string name) where T : PopupBase
         {
             GameObject go = scene.Child(name);
             go.SetActive(false);
@@ -321,7 +321,7 @@ namespace Tests
         }
 
         // The menu scene with the mode selection screens, the car selection screen and the 2P info screen.
-        static MenuScene ModeScenes()
+        internal static MenuScene ModeScenes()
         {
             return new MenuScene(s =>
             {
