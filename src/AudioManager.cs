@@ -228,6 +228,8 @@ public class AudioManager : SingletonBase<AudioManager>
 
 		// Create a pooled object first
 		GameObject pooledObject = new GameObject("Pooled Audiosource");
+		// Kept across scene loads, as the pool grows from it later.
+		DontDestroyOnLoad(pooledObject);
 		AudioSource audioSource = pooledObject.AddComponent<AudioSource>();
 		// The pooled template routes to the first mixer group named FX. Pool clones inherit this
 		// routing.

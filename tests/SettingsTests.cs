@@ -271,7 +271,7 @@ namespace Tests
         }
 
         // The scene's settings screen with its item prefab (a button with an image, and a text).
-        static SettingsMenu Settings(GameRun run)
+        internal static SettingsMenu Settings(GameRun run)
         {
             run.Game.matchSettings = new GameManager.MatchSettings();
             new GameObject("EventSystem", typeof(EventSystem));
