@@ -26,6 +26,9 @@ namespace UnityEngine
         // Raised at the end of each frame, after what is due is destroyed (scene loads hook here).
         internal static event Action FrameEnded;
 
+        // Raised when the player has quit: what a process keeps goes with it.
+        internal static event Action Quitted;
+
         public static bool Quitting { get { return quitRequested; } }
 
         internal static void RequestQuit() { quitRequested = true; }
@@ -80,6 +83,7 @@ namespace UnityEngine
             // What a quitting process leaves goes with it.
             Time.timeScale = 1f;
             Time.fixedDeltaTime = 0.02f;
+            if (Quitted != null) Quitted();
         }
 
         /// <summary>Sends OnApplicationPause(paused) to every active behaviour, as the engine does when the app is paused or resumed.</summary>

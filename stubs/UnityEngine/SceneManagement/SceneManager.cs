@@ -25,7 +25,11 @@ namespace UnityEngine.SceneManagement
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-        static SceneManager() { EngineLoop.FrameEnded += LoadPending; }
+        static SceneManager()
+        {
+            EngineLoop.FrameEnded += LoadPending;
+            EngineLoop.Quitted += () => { active = new Scene(""); pending = null; };
+        }
 
         public static Scene GetActiveScene() { return active; }
 
