@@ -5,6 +5,8 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -433,6 +435,127 @@ namespace Tests
                 match.Frames(1);
                 Assert.True(scene.cars.All(match.Spawned));
                 Assert.Equal(1f, Time.timeScale);
+            }
+        }
+    
+
+        // The match scene's game screen (as the sports matches build it) with the networked match's quit
+        // button on it, its click wired as the scene wires it.
+        static MultiplayerQuitButton QuitButton(out Button button)
+        {
+            GameUI ui = SportsMatchTests.Match.GameScreen();
+            var go = Child(ui.gameObject, "QuitButton", typeof(Image));
+            button = go.AddComponent<Button>();
+            var quit = go.AddComponent<MultiplayerQuitButton>();
+            quit.targetImage = go.GetComponent<Image>();
+            quit.quitText = Child(go, "Text", typeof(Text)).GetComponent<Text>();
+            quit.quitInactiveUp = Sprite("quitInactiveUp");
+            quit.quitActiveUp = Sprite("quitActiveUp");
+            button.onClick.AddListener(quit.OnClick);
+            return quit;
+        }
+
+        // The quit button leaves on a second tap within its active time: the player's leaving is
+        // recorded, the match scene gives way to the menu, and the host stops half a second later.
+        [Fact]
+        public void TheQuitButtonsSecondTapLeavesTheMatchAndStopsTheHostHalfASecondLater()
+        {
+            using (var match = new Match())
+            {
+                Button button;
+                MultiplayerQuitButton quit = QuitButton(out button);
+                match.ClientStarts();
+                Assert.Equal(0f, Time.timeScale);
+
+                button.onClick.Invoke();
+                match.Frames(1);
+                Assert.Equal(SingletonBase<LocalizationManager>.Instance.GetString("quit"), quit.quitText.text);
+                Assert.Same(quit.quitActiveUp, quit.targetImage.sprite);
+                Assert.False(MyNetworkManager.disconnectionInfo.disconnectedMyself);
+
+                button.onClick.Invoke();
+                Assert.True(MyNetworkManager.disconnectionInfo.disconnectedMyself);
+                Assert.Equal(MultiplayerErrors.None, MyNetworkManager.disconnectionInfo.error);
+                match.Frames(1);
+                Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+                Assert.Equal(Utils.Scenes.Menu, match.Run.Game.activeScene);
+                Assert.True(match.Scene == null);
+                Assert.Equal(1f, Time.timeScale);
+                Assert.True(NetworkServer.active);
+
+                match.Frames(30);
+                Assert.False(NetworkServer.active);
+                Assert.False(NetworkClient.active);
+                Assert.Empty(MyNetworkManager.Players);
+                Assert.False(match.Run.Game.multiplayerSettings.isHost);
+            }
+        }
+
+        // A first tap only arms the quit button; once its active time has run out (even while the game
+        // is paused) it is disarmed and the next tap arms it again.
+        [Fact]
+        public void AnArmedQuitButtonDisarmsAfterItsActiveTime()
+        {
+            using (var match = new Match())
+            {
+                Button button;
+                MultiplayerQuitButton quit = QuitButton(out button);
+                quit.activeDuration = 0.2f;
+                match.ClientStarts();
+                match.Frames(1);
+
+                button.onClick.Invoke();
+                match.Frames(20);
+                Assert.Equal("", quit.quitText.text);
+                Assert.Same(quit.quitInactiveUp, quit.targetImage.sprite);
+
+                button.onClick.Invoke();
+                match.Frames(1);
+                Assert.False(MyNetworkManager.disconnectionInfo.disconnectedMyself);
+                Assert.True(match.Scene != null);
+                Assert.Same(quit.quitActiveUp, quit.targetImage.sprite);
+            }
+        }
+
+        // At the match's end the game-over panel's back button leaves: the player's leaving is recorded,
+        // the menu loads and the host stops half a second later.
+        [Fact]
+        public void TheGameOverPanelsBackButtonLeavesTheMatchAndStopsTheHost()
+        {
+            using (var match = new Match())
+            {
+                GameUI ui = SportsMatchTests.Match.GameScreen();
+                var menu = ui.panelGameOverMenu;
+                menu.SetActive(false);
+                var panel = menu.AddComponent<GameOverPanel>();
+                panel.coinCountObj = Child(menu, "Coins", typeof(Text));
+                panel.shineObj = Child(menu, "Shine");
+                panel.buttonPanelObj = Child(menu, "Buttons", typeof(RectTransform));
+                panel.buttonSetupObj = Child(panel.buttonPanelObj, "Setup");
+                panel.buttonBackObj = Child(panel.buttonPanelObj, "Back", typeof(Animator), typeof(Image), typeof(Button));
+                panel.infoText = Child(menu, "Info", typeof(Text)).GetComponent<Text>();
+                var back = panel.buttonBackObj.GetComponent<Button>();
+                back.onClick.AddListener(panel.OnClickBack);
+                var scene = (MultiplayerScene)match.Scene;
+                scene.winLimit = 1;
+                match.PlayFirstRound();
+                match.Drown(2);
+                match.Frames(40);
+                menu.SetActive(true);
+                match.Frames(1);
+                Assert.False(panel.buttonSetupObj.activeSelf);
+
+                back.onClick.Invoke();
+                Assert.True(MyNetworkManager.disconnectionInfo.disconnectedMyself);
+                match.Frames(1);
+                Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+                Assert.Equal(Utils.Scenes.Menu, match.Run.Game.activeScene);
+                Assert.Equal(1f, Time.timeScale);
+                Assert.True(NetworkServer.active);
+
+                match.Frames(30);
+                Assert.False(NetworkServer.active);
+                Assert.Empty(MyNetworkManager.Players);
             }
         }
     }
