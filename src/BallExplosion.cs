@@ -11,22 +11,7 @@ public class BallExplosion : MonoBehaviour {
 	public float radius = 100f;
 
 	public void Explode(float force) {
-		Vector2 center = transform.position;
-		Rigidbody2D ownBody = GetComponent<Rigidbody2D>();
-
-		foreach (Collider2D other in Physics2D.OverlapCircleAll(center, radius)) {
-			Rigidbody2D body = other.attachedRigidbody;
-			if (body == null || body == ownBody) {
-				continue;
-			}
-			Vector2 direction = body.position - center;
-			// The push falls off linearly from the full force at the centre to nothing at the
-			// radius.
-			float falloff = 1f - direction.magnitude / radius;
-			if (falloff > 0f) {
-				body.AddForce(direction.normalized * force * falloff, ForceMode2D.Impulse);
-			}
-		}
+		BallForceExplosion.PushAway(transform.position, radius, force, GetComponent<Rigidbody2D>());
 
 		if (explosionEffect != null) {
 			Instantiate(explosionEffect, transform.position, Quaternion.identity);

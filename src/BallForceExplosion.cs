@@ -9,9 +9,11 @@ public class BallForceExplosion : MonoBehaviour {
 	public float radius = 100f;
 
 	public void ForceExplode(float force) {
-		Vector2 center = transform.position;
-		Rigidbody2D ownBody = GetComponent<Rigidbody2D>();
+		PushAway(transform.position, radius, force, GetComponent<Rigidbody2D>());
+	}
 
+	// The push falls off linearly from the full force at the centre to nothing at the radius.
+	internal static void PushAway(Vector2 center, float radius, float force, Rigidbody2D ownBody) {
 		foreach (Collider2D other in Physics2D.OverlapCircleAll(center, radius)) {
 			Rigidbody2D body = other.attachedRigidbody;
 			if (body == null || body == ownBody) {

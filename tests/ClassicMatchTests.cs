@@ -152,11 +152,11 @@ namespace Tests
             new GameObject("Loader", typeof(Loader));
         }
 
-        // The match as car selection hands it on: its settings, then Play loads the match scene.
-        static BaseScene Play(GameRun run, bool cpu)
+        // The match settings as car selection hands them on (cars 1 and 2 on arena 5), then the match scene loads.
+        internal static void HandOn(GameRun run, Utils.GameMode mode, bool cpu)
         {
             var settings = run.Game.matchSettings;
-            settings.gameMode = Utils.GameMode.Football;
+            settings.gameMode = mode;
             settings.p1AIOn = false;
             settings.p2AIOn = cpu;
             settings.p1Car = 1;
@@ -165,6 +165,12 @@ namespace Tests
             settings.ballScale = settings.p1Scale = settings.p2Scale = 1;
             UnityEngine.SceneManagement.SceneManager.LoadScene("Game");
             run.Frames(1);
+        }
+
+        // The match as car selection hands it on: its settings, then Play loads the match scene.
+        static BaseScene Play(GameRun run, bool cpu)
+        {
+            HandOn(run, Utils.GameMode.Football, cpu);
             MatchScene();
             run.Frames(2);
             return GameObject.Find(Loader.SCENE_MANAGER_NAME).GetComponent<BaseScene>();

@@ -96,16 +96,7 @@ namespace Tests
         // manager with ClassicScene and the values Loader hands it.
         static ClassicScene Play(GameRun run, bool cpu, out GameUI ui)
         {
-            var settings = run.Game.matchSettings;
-            settings.gameMode = Utils.GameMode.Classic;
-            settings.p1AIOn = false;
-            settings.p2AIOn = cpu;
-            settings.p1Car = 1;
-            settings.p2Car = 2;
-            settings.level = 5;
-            settings.ballScale = settings.p1Scale = settings.p2Scale = 1;
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Game");
-            run.Frames(1);
+            ClassicMatchTests.HandOn(run, Utils.GameMode.Classic, cpu);
             var camera = new GameObject("Main Camera", typeof(Camera), typeof(CameraResizer));
             camera.tag = "MainCamera";
             ui = Screen();

@@ -320,6 +320,17 @@ namespace Tests
             }
         }
 
+        // The mode and car selection screens with their art, opening on the given screen.
+        static MenuScene OpenModeScenesOn(GameRun run, Utils.Menus first)
+        {
+            run.Frames(1);
+            run.Game.initialMenuOrder.Add(first);
+            CarSelectionArt(run.Game);
+            MenuScene scene = ModeScenes();
+            run.Frames(2);
+            return scene;
+        }
+
         // The menu scene with the mode selection screens, the car selection screen and the 2P info screen.
         internal static MenuScene ModeScenes()
         {
@@ -420,11 +431,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                run.Frames(1);
-                run.Game.initialMenuOrder.Add(Utils.Menus.ModeSelection);
-                CarSelectionArt(run.Game);
-                MenuScene scene = ModeScenes();
-                run.Frames(2);
+                MenuScene scene = OpenModeScenesOn(run, Utils.Menus.ModeSelection);
                 MenuHandler menu = scene.Handler;
                 Assert.Same(menu.modeSelectionMenuObj, menu.GetCurrentMenu());
 
@@ -453,11 +460,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                run.Frames(1);
-                run.Game.initialMenuOrder.Add(Utils.Menus.ModeSelection);
-                CarSelectionArt(run.Game);
-                MenuScene scene = ModeScenes();
-                run.Frames(2);
+                MenuScene scene = OpenModeScenesOn(run, Utils.Menus.ModeSelection);
                 Assert.True(run.Game.matchSettings.demoMode);
 
                 scene.Handler.modeSelectionMenuObj.GetComponent<ModeSelectionMenu>().OnClickFootball();
@@ -477,11 +480,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                run.Frames(1);
-                run.Game.initialMenuOrder.Add(Utils.Menus.ModeSelection);
-                CarSelectionArt(run.Game);
-                MenuScene scene = ModeScenes();
-                run.Frames(2);
+                MenuScene scene = OpenModeScenesOn(run, Utils.Menus.ModeSelection);
                 scene.Handler.modeSelectionMenuObj.GetComponent<ModeSelectionMenu>().OnClickMission();
                 Assert.Contains("DinosaurPoolGuide01", run.Game.PlayerData.seenGuideItems);
                 Assert.True(scene.Handler.missionMenuObj.activeSelf);
@@ -493,11 +492,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                run.Frames(1);
-                run.Game.initialMenuOrder.Add(Utils.Menus.ModeSelection2P);
-                CarSelectionArt(run.Game);
-                MenuScene scene = ModeScenes();
-                run.Frames(2);
+                MenuScene scene = OpenModeScenesOn(run, Utils.Menus.ModeSelection2P);
                 var twoPlayers = scene.Handler.modeSelection2PMenuObj.GetComponent<ModeSelectionMenu2P>();
                 run.Game.matchSettings.p1Helmet = 950;
                 twoPlayers.OnClickLocal();
@@ -522,11 +517,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                run.Frames(1);
-                run.Game.initialMenuOrder.Add(Utils.Menus.ModeSelection2P);
-                CarSelectionArt(run.Game);
-                MenuScene scene = ModeScenes();
-                run.Frames(2);
+                MenuScene scene = OpenModeScenesOn(run, Utils.Menus.ModeSelection2P);
                 GameObject info = scene.Root.transform.Find("MultiplayerInfoScreen").gameObject;
                 scene.Handler.modeSelection2PMenuObj.GetComponent<ModeSelectionMenu2P>().OnClickWifiFootball();
                 Assert.Equal(Utils.GameMode.Multiplayer, run.Game.selectedGameMode);

@@ -51,16 +51,7 @@ namespace Tests
                 var pitch = ((GameObject)Resources.Load("LevelsActual/Level5")).GetComponentInChildren<ScoreCounter>(true);
                 pitch.sportsType = sport;
                 Launcher(pitch.ballLauncher);
-                var settings = run.Game.matchSettings;
-                settings.gameMode = Utils.GameMode.Football;
-                settings.p1AIOn = false;
-                settings.p2AIOn = cpu;
-                settings.p1Car = 1;
-                settings.p2Car = 2;
-                settings.level = 5;
-                settings.ballScale = settings.p1Scale = settings.p2Scale = 1;
-                UnityEngine.SceneManagement.SceneManager.LoadScene("Game");
-                run.Frames(1);
+                ClassicMatchTests.HandOn(run, Utils.GameMode.Football, cpu);
 
                 SportsMatchTests.Match.MakeBallPrefabs();
                 var camera = new GameObject("Main Camera", typeof(Camera), typeof(CameraResizer));
