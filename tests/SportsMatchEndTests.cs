@@ -366,15 +366,15 @@ namespace Tests
         {
             using (var run = ClassicMatchTests.Start())
             {
-                MotorSportsMatch(run, 40);
+                MotorSportsMatch(run, 200);
                 run.Frames(1);
 
                 GameObject[] track = Track();
-                // Each piece is drawn from all the pieces of its kind.
+                // Each piece is drawn from all the pieces of its kind (a long track, so that chance leaves none out).
                 Assert.Contains(track, g => g.name.StartsWith("FlatPiece1", StringComparison.Ordinal));
                 Assert.Contains(track, g => g.name.StartsWith("RoofContinuePiece1", StringComparison.Ordinal));
                 string[] kinds = track.Select(g => g.name.Substring(0, g.name.IndexOf("Piece", StringComparison.Ordinal))).ToArray();
-                Assert.Equal(42, kinds.Length);
+                Assert.Equal(202, kinds.Length);
                 Assert.Contains(kinds[1], new[] { "RoofContinue", "RoofEnd" });
                 for (int i = 2; i < kinds.Length - 1; i++)
                 {
