@@ -21,9 +21,7 @@ namespace Tests
 
         static GameObject Child(GameObject parent, string name, params Type[] components)
         {
-            var go = new GameObject(name, components);
-            go.transform.SetParent(parent.transform);
-            return go;
+            return SportsMatchTests.Child(parent, name, components);
         }
 
         static GameObject Days(GameObject popup, string name)

@@ -137,9 +137,7 @@ namespace Tests
 
         static GameObject Child(GameObject parent, string name, params Type[] components)
         {
-            var go = new GameObject(name, components);
-            go.transform.SetParent(parent.transform);
-            return go;
+            return SportsMatchTests.Child(parent, name, components);
         }
 
         [Fact]

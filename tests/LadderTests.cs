@@ -21,7 +21,7 @@ namespace Tests
             return sprite;
         }
 
-        static GameObject Child(GameObject parent, string name, params Type[] components)
+        internal static GameObject Child(GameObject parent, string name, params Type[] components)
         {
             var go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(parent.transform);
@@ -29,7 +29,7 @@ namespace Tests
             return go;
         }
 
-        static T Child<T>(GameObject parent, string name) where T : Component
+        internal static T Child<T>(GameObject parent, string name) where T : Component
         {
             return Child(parent, name, typeof(T)).GetComponent<T>();
         }

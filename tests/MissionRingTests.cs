@@ -13,15 +13,12 @@ namespace Tests
     {
         static GameObject Child(GameObject parent, string name, params Type[] components)
         {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent.transform);
-            foreach (Type t in components) go.AddComponent(t);
-            return go;
+            return LadderTests.Child(parent, name, components);
         }
 
         static T Child<T>(GameObject parent, string name) where T : Component
         {
-            return Child(parent, name, typeof(T)).GetComponent<T>();
+            return LadderTests.Child<T>(parent, name);
         }
 
         /// <summary>

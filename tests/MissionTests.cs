@@ -9,9 +9,7 @@ namespace Tests
     {
         static GameObject Child(GameObject parent, string name, params System.Type[] components)
         {
-            var go = new GameObject(name, components);
-            go.transform.SetParent(parent.transform);
-            return go;
+            return SportsMatchTests.Child(parent, name, components);
         }
 
         static Text Label(GameObject parent, string name)
