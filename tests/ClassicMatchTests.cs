@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Audio;
 using Xunit;
 
 namespace Tests
@@ -125,7 +124,6 @@ namespace Tests
             Prefab("Balls/Ball", ball);
             var dust = new GameObject("TyreDust", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
             Prefab("Effects/TyreDust", dust);
-            Resources.PlaceForTest("AudioMixer1", AudioMixer.CreateForTest("Ambient", "FX", "CarEngine"));
             var run = new GameRun();
             SingletonBase<MatchSettingsManager>.Instance.Balls = new[] { ball.GetComponent<Football>() };
             // The start-up scene's asset manager with its sprite list: the helmets and the cars' red sprites.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -147,7 +146,6 @@ namespace Tests
             Prefab("Effects/HelmetHit", new GameObject("HelmetHit", typeof(ParticleSystem)));
             Prefab("SceneObjects/ThisIsYou", new GameObject("ThisIsYou", typeof(MeshRenderer), typeof(TextMesh)));
             Prefab("Sudden Death Prefabs/Spikes", new GameObject("Spikes"));
-            Resources.PlaceForTest("AudioMixer1", AudioMixer.CreateForTest("Ambient", "FX", "CarEngine"));
             var run = new GameRun();
             SingletonBase<MatchSettingsManager>.Instance.Balls = new[] { ball.GetComponent<Football>() };
             // The start-up scene's asset manager with its sprites: the helmets and the cars' red sprites.

@@ -47,13 +47,16 @@ namespace Tests
         }
 
         // The settings screen's music and sound buttons: each click flips the stored setting and
-        // mutes or restores its mixer channel (the car engines go with the effects).
+        // mutes or restores its mixer channel (the car engines go with the effects). The game
+        // starts with the shipped mixer and logs no exception.
         [Fact]
         public void TheSettingsSwitchesMuteAndRestoreTheMusicAndTheEffects()
         {
-            using (var s = new Sound())
+            Sound started = null;
+            string log = ErrorLog(() => { started = new Sound(); started.Run.Frames(1); });
+            Assert.DoesNotContain("Exception", log);
+            using (var s = started)
             {
-                s.Run.Frames(1);
                 SettingsMenu menu = SettingsTests.Settings(s.Run);
                 s.Run.Frames(1);
                 Button music = menu.scrollViewContent.GetChild(0).Find("Button").GetComponent<Button>();
@@ -325,18 +328,15 @@ namespace Tests
             return log.ToString();
         }
 
-        // The game started with the audio art in place: the mixer asset with its groups, and the
-        // named clips under Resources/Audio (a tenth of a second each). Dispose quits the game and
-        // removes the art.
+        // The game started with the named clips under Resources/Audio (a tenth of a second each).
+        // Dispose quits the game and removes the art.
         sealed class Sound : IDisposable
         {
             public readonly GameRun Run;
-            readonly AudioMixer mixer = AudioMixer.CreateForTest("Ambient", "FX", "CarEngine");
             readonly List<UnityEngine.Object> art = new List<UnityEngine.Object>();
 
             public Sound(params string[] clips)
             {
-                Place("AudioMixer1", mixer);
                 foreach (string name in clips)
                 {
                     var clip = (AudioClip)Activator.CreateInstance(typeof(AudioClip), true);
@@ -349,12 +349,12 @@ namespace Tests
 
             public AudioManager Audio { get { return SingletonBase<AudioManager>.Instance; } }
 
-            public AudioMixerGroup Group(string name) { return mixer.FindMatchingGroups(name)[0]; }
+            public AudioMixerGroup Group(string name) { return Audio.audioMixer.FindMatchingGroups(name)[0]; }
 
             public float Level(string name)
             {
                 float value;
-                Assert.True(mixer.GetFloat(name, out value));
+                Assert.True(Audio.audioMixer.GetFloat(name, out value));
                 return value;
             }
 

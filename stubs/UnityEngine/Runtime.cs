@@ -1,7 +1,7 @@
 // Stand-in of the engine's runtime services (Time, Debug, PlayerPrefs, Application, Resources,
 // Screen, Input, SystemInfo): not the engine. Time moves a fixed step a frame; Debug writes to the
-// console; PlayerPrefs live in a file; Resources read TextAssets from the Resources folder beside
-// the game; Input has nothing pressed but the keys a test presses, each down for one frame.
+// console; PlayerPrefs live in a file; Resources read TextAssets and the audio mixer from the
+// Resources folder beside the game; Input has nothing pressed but the keys a test presses, each down for one frame.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -180,6 +180,8 @@ namespace UnityEngine
         {
             Object asset;
             if (placed.TryGetValue(path, out asset) && asset && type.IsInstanceOfType(asset)) return asset;
+            string mixer = Path.Combine(Root, path) + ".mixer";
+            if (type.IsAssignableFrom(typeof(Audio.AudioMixer)) && File.Exists(mixer)) return Audio.AudioMixer.FromFile(mixer);
             if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
             string file = textExtensions.Select(e => Path.Combine(Root, path) + e).FirstOrDefault(File.Exists);
             return file == null ? null : TextAsset.FromFile(file);

@@ -1,7 +1,10 @@
-// Stand-in of the engine's AudioMixer (UnityEngine.Audio): not the engine. Keeps the float
-// parameters the game sets and answers them back. Its groups come from the mixer asset, which is
-// not loaded here, so it has none unless a test builds one with its groups; nothing is heard.
+// Stand-in of the engine's AudioMixer (UnityEngine.Audio): not the engine. Its groups and exposed
+// parameters come from the mixer asset, a plain text file (a "groups:" line, then a "name: dB"
+// line a parameter); it keeps the float parameters the game sets and answers them back; nothing
+// is heard.
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 
 namespace UnityEngine.Audio
 {
@@ -13,10 +16,18 @@ namespace UnityEngine.Audio
 
         internal AudioMixer() { }
 
-        public static AudioMixer CreateForTest(params string[] groupNames)
+        internal static AudioMixer FromFile(string file)
         {
-            var mixer = new AudioMixer();
-            foreach (string name in groupNames) mixer.groups.Add(new AudioMixerGroup { name = name });
+            var mixer = new AudioMixer { name = Path.GetFileNameWithoutExtension(file) };
+            foreach (string line in File.ReadAllLines(file))
+            {
+                string[] pair = line.Split(new[] { ':' }, 2);
+                if (line.StartsWith("#") || pair.Length < 2) continue;
+                string key = pair[0].Trim(), value = pair[1].Trim();
+                if (key == "groups")
+                    foreach (string group in value.Split(',')) mixer.groups.Add(new AudioMixerGroup { name = group.Trim() });
+                else mixer.parameters[key] = float.Parse(value, CultureInfo.InvariantCulture);
+            }
             return mixer;
         }
 
