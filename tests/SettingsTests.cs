@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -13,11 +14,11 @@ namespace Tests
 {
     public class SettingsTests
     {
-        // The languages at the start: a saved language, else the device's; English is the only file
-        // shipped, so a language without a file shows the keys.
+        // The languages at the start: a saved language, else the device's; a device language the
+        // game has no texts for is English.
         [Theory]
         [InlineData(-1, "fi-FI", Languages.English, "Settings")]
-        [InlineData(-1, "de-DE", Languages.None, "settings")]
+        [InlineData(-1, "de-DE", Languages.German, "Einstellungen")]
         [InlineData((int)Languages.English, "de-DE", Languages.English, "Settings")]
         public void AtTheStartTheSavedOrTheDevicesLanguageIsLoaded(int saved, string culture, Languages loaded, string settings)
         {
@@ -59,32 +60,43 @@ namespace Tests
         }
 
         // The settings screen's language button: the choice is saved, the language loaded, and
-        // the labels on screen follow it at once.
+        // the labels on screen follow it at once; an index out of range chooses English.
         [Theory]
-        [InlineData((int)Languages.English, (int)Languages.English)]
-        [InlineData(16, (int)Languages.English)]
-        public void AChosenLanguageIsSavedAndTheLabelsFollowIt(int index, int saved)
+        [InlineData(Languages.English, (int)Languages.French, Languages.French, "Settings", "English", "Paramètres")]
+        [InlineData(Languages.German, 16, Languages.English, "Einstellungen", "Deutsch", "Settings")]
+        public void AChosenLanguageIsSavedAndTheLabelsFollowIt(Languages start, int index, Languages saved, string before, string shown, string after)
         {
             using (var run = new GameRun())
             {
-                run.Game.PlayerData.currentLanguage = (int)Languages.German;
+                run.Game.PlayerData.currentLanguage = (int)start;
                 run.Frames(1);
                 SettingsMenu menu = Settings(run);
                 LocalizedLabel title = Label(menu.gameObject, "settings");
                 run.Frames(1);
-                Assert.Equal("settings", title.GetComponent<Text>().text);
-                Assert.Equal("none", menu.languageText.GetComponent<Text>().text);
+                Assert.Equal(before, title.GetComponent<Text>().text);
+                Assert.Equal(shown, menu.languageText.GetComponent<Text>().text);
 
                 menu.ChangeLanguage(index);
 
-                Assert.Equal("Settings", title.GetComponent<Text>().text);
-                Assert.Equal(saved, run.Game.PlayerData.currentLanguage);
+                Assert.Equal(after, title.GetComponent<Text>().text);
+                Assert.Equal((int)saved, run.Game.PlayerData.currentLanguage);
                 run.Frames(1);
                 Assert.True(menu == null);
                 run.Restart();
                 run.Frames(1);
-                Assert.Equal((Languages)saved, SingletonBase<LocalizationManager>.Instance.GetCurrentLanguage());
+                Assert.Equal(saved, SingletonBase<LocalizationManager>.Instance.GetCurrentLanguage());
             }
+        }
+
+        // Every language of the menu ships its texts, with exactly the keys of English.
+        [Fact]
+        public void EveryLanguageHasTheKeysOfEnglish()
+        {
+            Func<Languages, string[]> keys = language => ((TextAsset)Resources.Load("Localization/" + language)).text.Split('\n')
+                .Select(line => line.Split(new[] { "//" }, StringSplitOptions.None)[0]).Where(line => line.Trim() != "")
+                .Select(line => line.Split('=')[0].Trim()).ToArray();
+            foreach (Languages language in Enum.GetValues(typeof(Languages)))
+                if (language != Languages.None) Assert.Equal(keys(Languages.English), keys(language));
         }
 
         // Languages in the engine's own font or in Arial (the fonts themselves are art: not here).
