@@ -118,7 +118,7 @@ namespace Tests
         }
 
         /// <summary>The menu scene opened on its main menu, with a car selection screen to go on to.</summary>
-        static MenuTests.MenuScene MainMenuScene()
+        internal static MenuTests.MenuScene MainMenuScene()
         {
             return new MenuTests.MenuScene(s =>
             {

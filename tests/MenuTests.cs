@@ -637,5 +637,25 @@ namespace Tests
                 Assert.Contains("Wifi2PGuide", run.Game.PlayerData.seenGuideItems);
             }
         }
+
+        // The main menu's Facebook buttons on a device without the Facebook app: each opens the web
+        // page; the like pays its reward on the first tap only.
+        [Fact]
+        public void TheFacebookButtonsOpenThePageAndTheLikePaysOnce()
+        {
+            using (var run = new GameRun())
+            {
+                MenuScene scene = CarSelectionTests.MainMenuScene();
+                run.Frames(2);
+                MainMenu main = scene.Handler.mainMenuObj.GetComponent<MainMenu>();
+                int coins = run.Game.PlayerData.coins;
+
+                string log = GameRun.Log(() => { main.FacebookLikeClicked(); main.FacebookLikeClicked(); main.OnClickFacebook(); });
+
+                Assert.Equal(3, log.Split('\n').Count(line => line.StartsWith("OpenURL: https://www.facebook.com/")));
+                Assert.Equal(coins + Utils.GlobalConstants.FBLikeRewardAmount, run.Game.PlayerData.coins);
+                Assert.True(run.Game.PlayerData.fbLikeRewardReclaimed);
+            }
+        }
     }
 }

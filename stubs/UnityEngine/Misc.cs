@@ -1,5 +1,5 @@
 // Stand-in of the engine's attributes and small types (ScriptableObject, JsonUtility, WWW,
-// AndroidJavaClass, UnityException): not the engine.
+// UnityException): not the engine.
 using System;
 using Newtonsoft.Json;
 
@@ -78,20 +78,5 @@ namespace UnityEngine
         public override bool keepWaiting { get { return false; } }
 
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-    }
-
-    // Java interop exists only in an Android player; this is not one.
-    public class AndroidJavaObject
-    {
-        public AndroidJavaObject(string className) { throw new UnityException("AndroidJavaObject is only supported on Android: " + className); }
-
-        public T Call<T>(string methodName, params object[] args) { throw new UnityException("AndroidJavaObject is only supported on Android"); }
-    }
-
-    public class AndroidJavaClass : AndroidJavaObject
-    {
-        public AndroidJavaClass(string className) : base(className) { }
-
-        public T GetStatic<T>(string fieldName) { throw new UnityException("AndroidJavaClass is only supported on Android"); }
     }
 }
