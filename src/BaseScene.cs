@@ -446,10 +446,11 @@ public class BaseScene : MonoBehaviour {
     }
 
     protected virtual void Update() {
-        // A networked classic match (MultiplayerScene) plays its rounds by the classic rules.
+        // A networked classic match (MultiplayerScene) plays its rounds by the classic rules, a
+        // networked football match (MultiplayerFootballScene) by the football rules.
         if (_gman.matchSettings.gameMode == GameMode.Classic || _gman.matchSettings.gameMode == GameMode.Multiplayer && _gman.multiplayerSettings.multiplayerMode == GameManager.MultiplayerMode.Normal) {
             UpdateClassic();
-        } else if (_gman.matchSettings.gameMode == GameMode.Football) {
+        } else if (_gman.matchSettings.gameMode == GameMode.Football || _gman.matchSettings.gameMode == GameMode.Multiplayer && _gman.multiplayerSettings.multiplayerMode == GameManager.MultiplayerMode.Football) {
             UpdateFootball();
         } else if (_gman.matchSettings.gameMode == GameMode.FootballMission) {
             UpdateFootballMission();

@@ -1045,11 +1045,12 @@ public class FootballScene : ClassicScene
     }
 
     /// <summary>
-    /// Only the three football modes react. In any other mode a goal is ignored here.
+    /// Only the three football modes and the networked football match react. In any other mode a
+    /// goal is ignored here.
     /// </summary>
     public virtual void GoalScored(int player)
     {
-        if (_gman.matchSettings.gameMode == Utils.GameMode.Football)
+        if (_gman.matchSettings.gameMode == Utils.GameMode.Football || _gman.matchSettings.gameMode == Utils.GameMode.Multiplayer)
         {
             GoalScoredFootball(player);
         }

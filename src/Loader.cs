@@ -23,7 +23,8 @@ public class Loader : MonoBehaviour
 
         Utils.GameMode gameMode = GameManager.Instance.matchSettings.gameMode;
 
-        // Football, football mission and football koth all use FootballScene.
+        // Football, football mission and football koth all use FootballScene; a networked match
+        // uses the networked scene of its mode.
         if (gameMode == Utils.GameMode.Football || gameMode == Utils.GameMode.FootballMission)
         {
             sceneManagerObject.AddComponent<FootballScene>();
@@ -31,6 +32,17 @@ public class Loader : MonoBehaviour
         else if (gameMode == Utils.GameMode.FootballKoth)
         {
             sceneManagerObject.AddComponent<FootballScene>();
+        }
+        else if (gameMode == Utils.GameMode.Multiplayer)
+        {
+            if (GameManager.Instance.multiplayerSettings.multiplayerMode == GameManager.MultiplayerMode.Football)
+            {
+                sceneManagerObject.AddComponent<MultiplayerFootballScene>();
+            }
+            else
+            {
+                sceneManagerObject.AddComponent<MultiplayerScene>();
+            }
         }
         else
         {

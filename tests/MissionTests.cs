@@ -135,6 +135,15 @@ namespace Tests
             }
         }
 
+        // The match scene's scene manager as its loader makes it for a football match (the round is
+        // not started).
+        static BaseScene FootballMatchScene(GameRun run)
+        {
+            run.Game.matchSettings.gameMode = Utils.GameMode.Football;
+            new GameObject("Loader", typeof(Loader));
+            return GameObject.Find(Loader.SCENE_MANAGER_NAME).GetComponent<BaseScene>();
+        }
+
         [Theory]
         [InlineData(false, false, true, false)]  // the game is won without losing a round: completed
         [InlineData(true, false, false, true)]   // a round lost first: failed, and the later win does not complete it
@@ -145,7 +154,7 @@ namespace Tests
             {
                 Mission mission = Flawless(resetOnFail);
                 run.Game.currentMission = mission;
-                var scene = new GameObject("SceneManager").AddComponent<ClassicScene>();
+                var scene = FootballMatchScene(run);
 
                 if (loseARound) scene.IncreaseMissionEndCondition(Mission.EndConditionType.LoseRounds, 1);
                 scene.IncreaseMissionEndCondition(Mission.EndConditionType.WinRounds, 1);
@@ -169,7 +178,7 @@ namespace Tests
                     m.endConditions = new[] { new Mission.EndCondition(true, Mission.EndConditionType.KothScore, 3) };
                 });
                 run.Game.currentMission = mission;
-                var scene = new GameObject("SceneManager").AddComponent<KothScene>();
+                var scene = FootballMatchScene(run);
 
                 scene.SetMissionEndConditionUpTo(Mission.EndConditionType.KothScore, 2);
                 scene.SetMissionEndConditionUpTo(Mission.EndConditionType.KothScore, 1);
@@ -212,7 +221,7 @@ namespace Tests
                     };
                 });
                 int coins = data.coins;
-                var scene = new GameObject("SceneManager").AddComponent<ClassicScene>();
+                var scene = FootballMatchScene(run);
 
                 scene.SetMissionEndConditionUpTo(Mission.EndConditionType.WinGames, 1);
                 scene.SetMissionEndConditionUpTo(Mission.EndConditionType.WinGames, 2);

@@ -99,11 +99,13 @@ namespace Tests
             var launcher = counter.ballLauncher.AddComponent<BallLauncher>();
             launcher.LaunchPositionObject = Child(counter.ballLauncher, "LaunchPosition");
             var screen = Child(Child(counter.ballLauncher, "base"), "Screen", typeof(SpriteRenderer));
+            for (int i = 0; i < 6; i++) Child(screen, "Image" + i, typeof(SpriteRenderer));
             for (int i = 0; i < 4; i++) Child(screen.transform.parent.gameObject, "Led", typeof(SpriteRenderer));
             launcher.point = Child(counter.ballLauncher, "Point");
             var barrel = Child(launcher.point, "Barrel");
             Child(barrel, "Cannon", typeof(SpriteRenderer));
             Child(barrel, "Glow", typeof(SpriteRenderer));
+            foreach (SpriteRenderer renderer in level.GetComponentsInChildren<SpriteRenderer>(true)) renderer.sprite = Sprite(renderer.name);
             counter.ballSpawn = Child(pitch, "BallSpawn");
             counter.gui = Child(pitch, "Score");
             counter.text1 = Child(counter.gui, "Text1", typeof(GUIText)).GetComponent<GUIText>();
@@ -145,7 +147,16 @@ namespace Tests
             Prefab("Effects/TyreDust", new GameObject("TyreDust", typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
             Prefab("Effects/HelmetHit", new GameObject("HelmetHit", typeof(ParticleSystem)));
             Prefab("SceneObjects/ThisIsYou", new GameObject("ThisIsYou", typeof(MeshRenderer), typeof(TextMesh)));
-            Prefab("Sudden Death Prefabs/Spikes", new GameObject("Spikes"));
+            // The sudden deaths' art: the liquid (on the Water layer), spikes, lava, the volcano and what falls.
+            var water = new GameObject("Water", typeof(BoxCollider2D));
+            water.layer = LayerMask.NameToLayer("Water");
+            foreach (string part in new[] { "frontLeft", "backLeft", "frontRight", "backRight", "frontBottom" }) Child(water, part, typeof(SpriteRenderer));
+            Prefab("Sudden Death Prefabs/Water", water);
+            Prefab("Sudden Death Prefabs/Lava", new GameObject("Lava", typeof(BoxCollider2D)));
+            Prefab("Sudden Death Prefabs/Spikes", new GameObject("Spikes", typeof(BoxCollider2D)));
+            Prefab("Sudden Death Prefabs/Volcano", new GameObject("Volcano"));
+            foreach (string name in new[] { "VolcanoRock", "Cow", "Asteroid" })
+                Prefab("Sudden Death Prefabs/" + name, new GameObject(name, typeof(Rigidbody2D), typeof(CircleCollider2D)));
             var run = new GameRun();
             SingletonBase<MatchSettingsManager>.Instance.Balls = new[] { ball.GetComponent<Football>() };
             // The start-up scene's asset manager with its sprites: the helmets and the cars' red sprites.
@@ -154,7 +165,7 @@ namespace Tests
             assets.SetActive(false);
             var helmets = new[] { 1, 2 }.Concat(Enumerable.Range(940, 26));
             assets.AddComponent<AssetManager>().spriteReferences = helmets.SelectMany(i => new[] { Sprite("helmet" + i + "Blue"), Sprite("helmet" + i + "Red") })
-                .Concat(new[] { Sprite("car1_red"), Sprite("car2_red") }).ToArray();
+                .Concat(new[] { "car1_red", "car2_red", "water_front_bottom", "water1_front_top", "water2_front_top", "water3_front_top", "water_back1", "water_back2", "water_back3" }.Select(Sprite)).ToArray();
             assets.SetActive(true);
             var manager = (MyNetworkManager)NetworkManager.singleton;
             manager.lobbyPlayerPrefab = Child(shelf, "LobbyPlayer").AddComponent<LobbyPlayer>();
@@ -169,6 +180,22 @@ namespace Tests
             run.Game.PlayerData.openLevelIds.Add(6);
             run.Game.multiplayerSettings.multiplayerMode = mode;
             return run;
+        }
+
+        // The play scene's objects: its camera, its game screen (as the sports matches build it), and
+        // the loader, which makes the scene manager of the match's mode and hands it the loader's values.
+        static BaseScene PlayScene()
+        {
+            new GameObject("Main Camera", typeof(Camera), typeof(CameraResizer)).tag = "MainCamera";
+            SportsMatchTests.Match.GameScreen();
+            var go = new GameObject("Loader");
+            go.SetActive(false);
+            var loader = go.AddComponent<Loader>();
+            loader.helmetHitEffect = ((GameObject)Resources.Load("Effects/HelmetHit")).GetComponent<ParticleSystem>();
+            loader.slowmotionSpeed = 0.25f;
+            loader.newRoundDelay = 0.5f;
+            go.SetActive(true);
+            return GameObject.Find(Loader.SCENE_MANAGER_NAME).GetComponent<BaseScene>();
         }
 
         /// <summary>The match on the host: the players joined and in the play scene, and the scene's objects.</summary>
@@ -190,13 +217,7 @@ namespace Tests
                 UnityEngine.Object.FindObjectsOfType<LobbyPlayer>().Single(p => !p.isLocalPlayer).SendReadyToBeginMessage();
                 Host = MyNetworkManager.Players[0];
                 Client = MyNetworkManager.ClientPlayers.Single();
-                // The play scene's objects: its camera and the scene manager the loader makes.
-                new GameObject("Main Camera", typeof(Camera), typeof(CameraResizer)).tag = "MainCamera";
-                var sceneManager = new GameObject(Loader.SCENE_MANAGER_NAME);
-                Scene = mode == GameManager.MultiplayerMode.Football ? (BaseScene)sceneManager.AddComponent<MultiplayerFootballScene>() : sceneManager.AddComponent<MultiplayerScene>();
-                Scene.helmetHitEffect = ((GameObject)Resources.Load("Effects/HelmetHit")).GetComponent<ParticleSystem>();
-                Scene.slowmotionSpeed = 0.25f;
-                Scene.newRoundDelay = 0.5f;
+                Scene = PlayScene();
                 MultiplayerScene.CountdownTick += Ticked;
                 BaseScene.PlayerScored += Scored;
                 Run.Frames(1);
@@ -236,14 +257,15 @@ namespace Tests
             // The indicator over this device's car, shown while the countdown runs.
             public GameObject You;
 
-            // The round as far as its countdown's end: both players started, the client ready for the cars.
-            public void PlayFirstRound()
+            // The round as far as its countdown's tick: both players started, the client ready for the
+            // cars; play starts at 0, and -1 ends the countdown.
+            public void PlayFirstRound(int tick = -1)
             {
                 ClientStarts();
                 FromClient("CmdReadyForCars");
                 Frames(1);
                 You = GameObject.Find("ThisIsYou(Clone)");
-                for (int i = 0; i < 300 && !Ticks.Contains(-1); i++) Frames(1);
+                for (int i = 0; i < 300 && !Ticks.Contains(tick); i++) Frames(1);
             }
 
             // A liquid (on the engine, the physics reports it) reaches a player's helmet.
@@ -367,19 +389,152 @@ namespace Tests
             }
         }
 
-        // When the round's sudden-death time runs out the host raises the arena's spikes.
-        [Fact]
-        public void WhenTheSuddenDeathTimeRunsOutTheHostsArenaRaisesItsSpikes()
+        // The host's arenas' sudden death, as their prefabs set it: the types, and their own time before they start.
+        static IEnumerable<Arena> SuddenDeath(float time, params Utils.SuddenDeathType[] types)
+        {
+            Arena[] arenas = { Arena(6), Arena(7) };
+            foreach (Arena arena in arenas)
+            {
+                arena.suddenDeathTypes = types;
+                arena.suddenDeathTime = time;
+            }
+            return arenas;
+        }
+
+        static Arena Arena(int id) { return ((GameObject)Resources.Load("Levels/Level" + id)).GetComponent<Arena>(); }
+
+        static Transform Hazard(BaseScene scene, string name) { return scene.mapScript.transform.Cast<Transform>().First(t => t.name.StartsWith(name)); }
+
+        static int Thrown(BaseScene scene, string name) { return scene.mapScript.transform.Cast<Transform>().Count(t => t.name.StartsWith(name)); }
+
+        // What the engine calls on a helmet that touches a trigger, or collides with a body.
+        static void Touch(GameObject helmet, Collider2D other, bool trigger)
+        {
+            object message = other;
+            if (!trigger)
+            {
+                message = new Collision2D();
+                typeof(Collision2D).GetField("colliderValue", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(message, other);
+            }
+            typeof(HelmetBehavior).GetMethod(trigger ? "OnTriggerEnter2D" : "OnCollisionEnter2D", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(helmet.GetComponent<HelmetBehavior>(), new[] { message });
+        }
+
+        // Only another car, the ground or a liquid breaks a helmet: not the balls, not its own car, not a dry trigger.
+        [Theory]
+        [InlineData("other car", false, true)]
+        [InlineData("ball", false, false)]
+        [InlineData("own car", false, false)]
+        [InlineData("dry trigger", true, false)]
+        public void OnlyWhatMayBreakAHelmetEndsTheRound(string what, bool trigger, bool breaks)
         {
             using (var match = new Match())
             {
-                ((GameObject)Resources.Load("Levels/Level6")).GetComponent<Arena>().suddenDeathTime = 0.2f;
-                ((GameObject)Resources.Load("Levels/Level7")).GetComponent<Arena>().suddenDeathTime = 0.2f;
                 match.PlayFirstRound();
-                var spikes = match.Scene.mapScript.GetComponent<SuddenDeathSpikes>().transform.Find("Spikes(Clone)");
-                float low = spikes.position.y;
+                BaseScene scene = match.Scene;
+                // The cars' bodies carry their colliders, as the car prefabs do.
+                foreach (CarBehavior car in scene.cars) car.Body.gameObject.AddComponent<BoxCollider2D>();
+                var ball = new GameObject("Ball", typeof(CircleCollider2D));
+                ball.tag = "Football";
+                GameObject other = what == "other car" ? scene.cars[1].Body.gameObject
+                    : what == "ball" ? ball
+                    : what == "own car" ? scene.cars[0].Body.gameObject
+                    : new GameObject("Sensor", typeof(BoxCollider2D));
+
+                Touch(scene.cars[0].Helmet.gameObject, other.GetComponent<Collider2D>(), trigger);
+                match.Frames(1);
+
+                Assert.Equal(breaks, scene.roundOver);
+            }
+        }
+
+        // When the round's sudden-death time runs out the host raises the arena's water, until the round ends.
+        [Fact]
+        public void WhenTheRoundsTimeRunsOutTheHostsArenaWaterRisesUntilTheRoundEnds()
+        {
+            using (var match = new Match())
+            {
+                SuddenDeath(1f, Utils.SuddenDeathType.Water);
+                match.PlayFirstRound(0);
+                float low = Hazard(match.Scene, "Water").position.y;
+
+                match.Frames(50);
+                Assert.Equal(low, Hazard(match.Scene, "Water").position.y);
                 match.Frames(30);
-                Assert.True(spikes.position.y > low);
+                Assert.True(Hazard(match.Scene, "Water").position.y > low);
+
+                match.Drown(1);
+                match.Frames(1);
+                Assert.True(match.Scene.roundOver);
+                float stopped = Hazard(match.Scene, "Water").position.y;
+                match.Frames(20);
+                Assert.Equal(stopped, Hazard(match.Scene, "Water").position.y);
+            }
+        }
+
+        // Spikes and lava rise out of the floor like water; static water stays where it is.
+        [Theory]
+        [InlineData(Utils.SuddenDeathType.Spikes, SuddenDeathWater.WaterType.Water, "Spikes", true)]
+        [InlineData(Utils.SuddenDeathType.Water, SuddenDeathWater.WaterType.Lava, "Lava", true)]
+        [InlineData(Utils.SuddenDeathType.StaticWater, SuddenDeathWater.WaterType.Water, "Water", false)]
+        public void SpikesAndLavaRiseAndStaticWaterStays(Utils.SuddenDeathType type, SuddenDeathWater.WaterType liquid, string hazard, bool rises)
+        {
+            using (var match = new Match())
+            {
+                foreach (Arena arena in SuddenDeath(0.2f, type)) arena.suddenDeathWaterType = liquid;
+                match.PlayFirstRound(0);
+                float low = Hazard(match.Scene, hazard).position.y;
+
+                match.Frames(60);
+
+                Assert.Equal(rises, Hazard(match.Scene, hazard).position.y > low);
+            }
+        }
+
+        // The volcano, the cows and the asteroids throw one at the start and one each interval, until the round ends.
+        [Theory]
+        [InlineData(Utils.SuddenDeathType.Volcano, "VolcanoRock")]
+        [InlineData(Utils.SuddenDeathType.Cows, "Cow")]
+        [InlineData(Utils.SuddenDeathType.Asteroids, "Asteroid")]
+        public void TheVolcanoCowsAndAsteroidsThrowUntilTheRoundEnds(Utils.SuddenDeathType type, string thrown)
+        {
+            using (var match = new Match())
+            {
+                SuddenDeath(0.5f, type);
+                match.PlayFirstRound(0);
+
+                match.Frames(20);
+                Assert.Equal(0, Thrown(match.Scene, thrown));
+                match.Frames(75);
+                Assert.Equal(2, Thrown(match.Scene, thrown));
+
+                match.Drown(1);
+                match.Frames(25);
+                Assert.Equal(2, Thrown(match.Scene, thrown));
+            }
+        }
+
+        // The arena's own time replaces the game's; a type's delay adds to it.
+        [Theory]
+        [InlineData(true, 0f, 1f)]
+        [InlineData(false, 0f, 2f)]
+        [InlineData(true, 1f, 2f)]
+        public void TheArenasTimeAndDelayDecideWhenSuddenDeathStarts(bool arenaTime, float delay, float start)
+        {
+            using (var match = new Match())
+            {
+                foreach (Arena arena in SuddenDeath(1f, Utils.SuddenDeathType.Cows))
+                {
+                    arena.overrideSuddenDeathTime = arenaTime;
+                    arena.suddenDeathDelays = new[] { new Arena.SuddenDeathDelay { suddenDeathType = Utils.SuddenDeathType.Cows, delay = delay } };
+                }
+                match.Run.Game.suddenDeathTime = 2f;
+                match.PlayFirstRound(0);
+
+                match.Frames((int)(start * 60) - 10);
+                Assert.Equal(0, Thrown(match.Scene, "Cow"));
+                match.Frames(15);
+                Assert.Equal(1, Thrown(match.Scene, "Cow"));
             }
         }
 
@@ -392,8 +547,7 @@ namespace Tests
             using (var run = Start(GameManager.MultiplayerMode.Normal))
             {
                 run.Game.matchSettings.gameMode = Utils.GameMode.Multiplayer;
-                new GameObject("Main Camera", typeof(Camera), typeof(CameraResizer)).tag = "MainCamera";
-                var scene = new GameObject(Loader.SCENE_MANAGER_NAME).AddComponent<MultiplayerScene>();
+                var scene = (MultiplayerScene)PlayScene();
                 run.Frames(1);
                 // The client's copy of the host's player (the server spawned it; not this process).
                 var hostPlayer = new GameObject("HostPlayer").AddComponent<Multiplayer>();
@@ -411,35 +565,44 @@ namespace Tests
             }
         }
 
-        // The networked football match: each round is set once the client is ready, with the ball
-        // the network keeps in step and the host's cars; play starts at once.
+        // The wifi football match on the host: each round is set with the ball the network keeps in
+        // step and starts once the client is ready; a ball in a goal scores (and is sent to the client,
+        // whose device is not here), the next round follows, and the goal that reaches the match's
+        // length ends the match.
         [Fact]
-        public void TheHostsFootballRoundStartsOnceTheClientIsReady()
+        public void AWifiFootballGoalScoresOnTheHostAndTheGoalThatReachesTheLengthEndsTheMatch()
         {
             using (var match = new Match(GameManager.MultiplayerMode.Football))
             {
                 match.Run.Game.matchSettings.level = 94;
+                match.Run.Game.matchLength = 2;
                 match.ClientStarts();
-                var scene = match.Scene;
-                Assert.Equal(94, scene.mapScript.id);
-                Assert.True(scene.mapScript.GetComponentInChildren<NetworkTag>().GetComponent<AdvancedSyncTransform>() != null);
-                Assert.Equal(new[] { 1, 2 }, scene.cars.Select(c => c.GetPlayer()));
-                Assert.All(scene.cars, c => Assert.InRange(c.GetHelmetId(), 940, 965));
+                Assert.Equal(94, match.Scene.mapScript.id);
+                Assert.True(match.Scene.mapScript.GetComponentInChildren<NetworkTag>().GetComponent<AdvancedSyncTransform>() != null);
+                Assert.All(match.Scene.cars, c => Assert.InRange(c.GetHelmetId(), 940, 965));
                 Assert.Equal(0f, Time.timeScale);
-
-                match.FromClient("CmdReadyForCars");
-                match.Frames(1);
-                Assert.True(scene.cars.All(match.Spawned));
-                Assert.Equal(1f, Time.timeScale);
+                for (int goal = 1; goal <= 2; goal++)
+                {
+                    match.FromClient("CmdReadyForCars");
+                    match.Frames(1);
+                    Assert.True(match.Scene.cars.All(match.Spawned));
+                    var counter = match.Scene.mapScript.GetComponentInChildren<ScoreCounter>();
+                    Assert.True(counter.ballSpawned);
+                    var red = counter.redGoal.GetComponentInChildren<FootballGoal>();
+                    typeof(FootballGoal).GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(red, new object[] { counter.ball.GetComponent<Collider2D>() });
+                    match.Frames(150);
+                }
+                Assert.Equal(new[] { "1:1", "1:2 won" }, match.Scores);
+                Assert.Equal(2, match.Run.Game.footballScore1);
+                Assert.True(match.Run.Game.gameEnded);
             }
         }
-    
 
-        // The match scene's game screen (as the sports matches build it) with the networked match's quit
-        // button on it, its click wired as the scene wires it.
+        // The networked match's quit button on the match scene's game screen, its click wired as the
+        // scene wires it.
         static MultiplayerQuitButton QuitButton(out Button button)
         {
-            GameUI ui = SportsMatchTests.Match.GameScreen();
+            GameUI ui = UnityEngine.Object.FindObjectOfType<GameUI>();
             var go = Child(ui.gameObject, "QuitButton", typeof(Image));
             button = go.AddComponent<Button>();
             var quit = go.AddComponent<MultiplayerQuitButton>();
@@ -520,7 +683,7 @@ namespace Tests
         {
             using (var match = new Match())
             {
-                GameUI ui = SportsMatchTests.Match.GameScreen();
+                GameUI ui = UnityEngine.Object.FindObjectOfType<GameUI>();
                 var menu = ui.panelGameOverMenu;
                 menu.SetActive(false);
                 var panel = menu.AddComponent<GameOverPanel>();
