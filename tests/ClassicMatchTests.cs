@@ -53,7 +53,9 @@ namespace Tests
             tyre.AddComponent<TyreBehaviour>();
             car.SetActive(true);
             Prefab("Cars/Car" + id, car);
-            Prefab("CarsActual/Car" + id, new GameObject("Car" + id, typeof(CarEffectObjects)));
+            var effects = new GameObject("Car" + id, typeof(CarEffectObjects));
+            effects.GetComponent<CarEffectObjects>().HeadLights = Child(effects, "HeadLights");
+            Prefab("CarsActual/Car" + id, effects);
         }
 
         static void Level(int id, Utils.LevelTheme theme)
@@ -150,25 +152,25 @@ namespace Tests
             new GameObject("Loader", typeof(Loader));
         }
 
-        // The match settings as car selection hands them on (cars 1 and 2 on arena 5), then the match scene loads.
-        internal static void HandOn(GameRun run, Utils.GameMode mode, bool cpu)
+        // The car selection screen: the players' picks (cars 1 and 2 on arena 5), then its Play button,
+        // which starts a football match and loads the match scene.
+        internal static void HandOn(GameRun run, bool cpu)
         {
             var settings = run.Game.matchSettings;
-            settings.gameMode = mode;
             settings.p1AIOn = false;
             settings.p2AIOn = cpu;
+            var menu = new GameObject("CarSelection", typeof(RectTransform)).AddComponent<CarSelectionMenu>();
             settings.p1Car = 1;
             settings.p2Car = 2;
             settings.level = 5;
-            settings.ballScale = settings.p1Scale = settings.p2Scale = 1;
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Game");
+            menu.OnClickPlay();
             run.Frames(1);
         }
 
         // The match as car selection hands it on: its settings, then Play loads the match scene.
         static BaseScene Play(GameRun run, bool cpu)
         {
-            HandOn(run, Utils.GameMode.Football, cpu);
+            HandOn(run, cpu);
             MatchScene();
             run.Frames(2);
             return GameObject.Find(Loader.SCENE_MANAGER_NAME).GetComponent<BaseScene>();

@@ -36,7 +36,8 @@ namespace Tests
             public GameUI UI;
             public FootballModeUI ModeUI;
             public DroneMenuHandler Drones;
-            public ScoreCounter Counter;
+            // The pitch's score counter: with continuous matches off each goal's new round brings a new one.
+            public ScoreCounter Counter { get { return UnityEngine.Object.FindObjectOfType<ScoreCounter>(); } }
 
             public Match(GameRun run, Utils.LevelTheme theme, Utils.SportsType sport, bool cpu, Action<GameObject> level = null)
             {
@@ -51,7 +52,7 @@ namespace Tests
                 var pitch = ((GameObject)Resources.Load("LevelsActual/Level5")).GetComponentInChildren<ScoreCounter>(true);
                 pitch.sportsType = sport;
                 Launcher(pitch.ballLauncher);
-                ClassicMatchTests.HandOn(run, Utils.GameMode.Football, cpu);
+                ClassicMatchTests.HandOn(run, cpu);
 
                 SportsMatchTests.Match.MakeBallPrefabs();
                 var camera = new GameObject("Main Camera", typeof(Camera), typeof(CameraResizer));
@@ -69,7 +70,6 @@ namespace Tests
                 new GameObject("Loader", typeof(Loader));
                 run.Frames(2);
                 Scene = GameObject.Find(Loader.SCENE_MANAGER_NAME).GetComponent<FootballScene>();
-                Counter = UnityEngine.Object.FindObjectOfType<ScoreCounter>();
             }
 
             // The rest of the pitch's ball launcher: its leds, screen images, cannon and the plane that flies it.
@@ -211,11 +211,13 @@ namespace Tests
             return match.ModeUI.GetComponentInChildren<SportsBobbleHeadManager>(true).Bubble.RewardBubble.transform.GetChild(line).GetComponent<LocalizedLabel>().localizationKey;
         }
 
+        // Goal after goal for one side, each after the next round has begun (with continuous matches off a goal
+        // ends the round and the next is loaded two seconds later, in slow motion).
         static void PlayToTheEnd(Match match, int scorer)
         {
             for (int goal = 0; goal < match.Run.Game.matchLength; goal++)
             {
-                match.Run.Frames(60);
+                match.Run.Frames(300);
                 match.Goal(scorer);
                 match.Run.Frames(1);
             }
@@ -223,26 +225,35 @@ namespace Tests
 
         // ---- the end of a match ----
 
+        // A match against the CPU from car selection's Play, with continuous matches off (the default): after each
+        // goal the next round's CPU plays on; the goal that reaches the match's length ends the match with its
+        // rewards, and the game-over panel's back button leaves it; nothing throws.
         [Fact]
         public void TheGoalThatReachesTheMatchLengthEndsTheMatchWithItsRewards()
         {
             using (var run = ClassicMatchTests.Start())
             {
-                PlayerPrefs.SetInt("ContinousMatchesEnabled", 1);
                 var match = new Match(run, Utils.LevelTheme.Football, Utils.SportsType.Football, true);
                 run.Frames(1);
                 Assert.Equal("score_x_goals", match.UI.tutorialSplash.transform.Find("HelpText").GetComponent<LocalizedLabel>().localizationKey);
                 match.UI.OnTutorialButtonClick();
                 int coins = run.Game.PlayerData.coins;
 
-                PlayToTheEnd(match, 1);
+                string errors = ErrorLog(() =>
+                {
+                    PlayToTheEnd(match, 1);
+                    CarBehavior cpu = match.Scene.cars[1];
+                    Assert.Equal(typeof(AIFootballController), ControllerOf(cpu).GetType());
+                    ControllerOf(cpu).GetControl();
+                });
+                Assert.DoesNotContain("Exception", errors);
                 Assert.Equal(3, run.Game.footballScore1);
                 Assert.True(run.Game.gameEnded);
                 Assert.True(match.Scene.player1Won);
                 Assert.Equal(Localized("blue_wins"), match.ModeUI.winText.GetComponent<Text>().text);
                 Assert.Equal(1, run.Game.PlayerData.statistics.footballMatchesWon);
                 Assert.True(match.UI.CoinCounter.activeSelf);
-                run.Frames(90);
+                run.Frames(150);
 
                 // A second later the reward drones come, and the bobble head asks the player to choose.
                 var reward = match.Drones.GetDroneObject(DroneMenuHandler.DroneType.RewardNormal).GetComponent<DroneReward>();
@@ -253,9 +264,31 @@ namespace Tests
                 Assert.Equal(coins + 10, run.Game.PlayerData.coins);
                 Assert.True(match.UI.panelGameOverMenu.activeSelf);
                 Assert.True(match.UI.retryButton.activeSelf);
+                errors = ErrorLog(() =>
+                {
+                    match.UI.panelGameOverMenu.GetComponent<GameOverPanel>().OnClickBack();
+                    run.Frames(2);
+                });
+                Assert.Equal(Utils.Scenes.Menu, run.Game.activeScene);
+                Assert.DoesNotContain("Exception", errors);
                 run.Restart();
                 Assert.Equal(coins + 10, run.Game.PlayerData.coins);
             }
+        }
+
+        static ICarController ControllerOf(CarBehavior car)
+        {
+            return (ICarController)typeof(CarBehavior).GetField("_controller", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(car);
+        }
+
+        static string ErrorLog(Action action)
+        {
+            System.IO.TextWriter error = Console.Error;
+            var log = new System.IO.StringWriter();
+            Console.SetError(log);
+            try { action(); }
+            finally { Console.SetError(error); }
+            return log.ToString();
         }
 
         // Who wins, against the computer or another player: the statistics, the reward and what the bobble head says.
@@ -267,13 +300,12 @@ namespace Tests
         {
             using (var run = ClassicMatchTests.Start())
             {
-                PlayerPrefs.SetInt("ContinousMatchesEnabled", 1);
                 var match = new Match(run, Utils.LevelTheme.Football, Utils.SportsType.Football, cpu);
                 run.Frames(1);
                 match.UI.OnTutorialButtonClick();
 
                 PlayToTheEnd(match, winner);
-                run.Frames(90);
+                run.Frames(150);
 
                 Assert.True(run.Game.gameEnded);
                 Assert.Equal(winner == 1, match.Scene.player1Won);

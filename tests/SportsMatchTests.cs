@@ -143,6 +143,7 @@ namespace Tests
                 UI.GoalMenu.SetActive(false);
                 Child(UI.GoalMenu, "GoalText", typeof(Text), typeof(LocalizedLabel));
                 Child(UI.GoalMenu, "WatchReplayText", typeof(Text));
+                Child(UI.GoalMenu, "Counter", typeof(Text));
                 Child(Child(UI.GoalMenu, "Buttons"), "WatchReplay");
                 var hud = Child(canvas, "Hud");
                 UI._hudUiScript = hud.AddComponent<SportsHudScript>();

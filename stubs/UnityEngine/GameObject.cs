@@ -210,8 +210,9 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (destroyed) return;
-            foreach (Transform child in transformValue.Children()) child.gameObject.DestroyNow();
+            // As the engine does, the whole hierarchy is disabled before any of it is torn down.
             if (activeInHierarchy) Sleep();
+            foreach (Transform child in transformValue.Children()) child.gameObject.DestroyNow();
             foreach (Component c in components.ToList()) EngineLoop.Destroyed(c);
             transformValue.Detach();
             foreach (Component c in components.ToList()) c.DestroyComponent();

@@ -101,9 +101,10 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 
+        // The most recently made object first, as the engine finds them.
         public static Object[] FindObjectsOfType(Type type)
         {
-            return live.Where(o => !o.destroyed && type.IsInstanceOfType(o) && IsActive(o)).ToArray();
+            return live.Where(o => !o.destroyed && type.IsInstanceOfType(o) && IsActive(o)).Reverse().ToArray();
         }
 
         static bool IsActive(Object o)
