@@ -39,7 +39,7 @@ public class KothChallengeManager
     /// <summary>
     /// With force set, it moves to the next challenge and sets a flag that blocks every later
     /// day-based update on this instance. Without force, it rolls over only when the saved time is
-    /// more than one day ahead of server time, or falls on a different weekday.
+    /// more than one day behind server time, or falls on a different weekday.
     /// </summary>
     public void UpdateDaily(bool force = false)
     {
@@ -52,8 +52,8 @@ public class KothChallengeManager
         {
             if (!forced)
             {
-                if (SingletonBase<GameManager>.Instance.PlayerData.currentKothTime -
-                    SingletonBase<GameManager>.Instance.GetServerOrDeviceTime() > TimeSpan.FromDays(1) ||
+                if (SingletonBase<GameManager>.Instance.GetServerOrDeviceTime() -
+                    SingletonBase<GameManager>.Instance.PlayerData.currentKothTime > TimeSpan.FromDays(1) ||
                     SingletonBase<GameManager>.Instance.PlayerData.currentKothTime.DayOfWeek !=
                     SingletonBase<GameManager>.Instance.GetServerOrDeviceTime().DayOfWeek)
                 {
@@ -397,10 +397,10 @@ public class KothChallengeManager
 
             return 3;
         };
-        // Lower wins here, which is the reverse of the default comparison.
+        // Lower wins here, which is the reverse of the default comparison; -1 is no score yet.
         kothChallenges[4].isBetterThan = (arg1, arg2) =>
         {
-            if (arg1 < arg2)
+            if (arg1 < arg2 || arg2 == -1)
             {
                 return true;
             }
@@ -475,7 +475,7 @@ public class KothChallengeManager
         };
         kothChallenges[6].isBetterThan = (arg1, arg2) =>
         {
-            if (arg1 < arg2)
+            if (arg1 < arg2 || arg2 == -1)
             {
                 return true;
             }

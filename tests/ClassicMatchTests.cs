@@ -152,18 +152,25 @@ namespace Tests
             new GameObject("Loader", typeof(Loader));
         }
 
-        // The car selection screen: the players' picks (cars 1 and 2 on arena 5), then its Play button,
-        // which starts a football match and loads the match scene.
+        // The car selection screen with its two car lists: the players' picks (cars 1 and 2 on arena 5, the
+        // second car the CPU's or not), then its Play button, which starts a football match and loads the
+        // match scene.
         internal static void HandOn(GameRun run, bool cpu)
         {
             var settings = run.Game.matchSettings;
-            settings.p1AIOn = false;
+            settings.p1AIOn = settings.p2AIOn = false;
+            var screen = new GameObject("CarSelection", typeof(RectTransform));
+            screen.SetActive(false);
+            var menu = screen.AddComponent<CarSelectionMenu>();
+            menu.scrollViewCarsBlue = Child(screen, "CarsBlue");
+            menu.scrollViewCarsRed = Child(screen, "CarsRed");
+            screen.SetActive(true);
             settings.p2AIOn = cpu;
-            var menu = new GameObject("CarSelection", typeof(RectTransform)).AddComponent<CarSelectionMenu>();
             settings.p1Car = 1;
             settings.p2Car = 2;
             settings.level = 5;
             menu.OnClickPlay();
+            UnityEngine.Object.DestroyImmediate(screen);
             run.Frames(1);
         }
 

@@ -42,6 +42,12 @@ namespace Tests
                 Assert.Equal(3, koth.GetKothChallenge().id);
                 Assert.Equal(-1, gm.PlayerData.currentKothScore);
                 Assert.False(gm.PlayerData.kothCoins);
+
+                // A week later, on the same weekday, the day starts fresh too.
+                gm.PlayerData.currentKothScore = 4;
+                SetServerTime(gm, Day(3).AddDays(7));
+                koth.UpdateDaily(false);
+                Assert.Equal(-1, gm.PlayerData.currentKothScore);
             }
         }
 
@@ -121,6 +127,34 @@ namespace Tests
                 }
             }
             finally { Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        // Friday's challenge, where the lower time wins: the day's first result, reached by the match's
+        // scoring goal, is recorded and earns its stars and rewards.
+        [Fact]
+        public void TheFirstResultOfALowerWinsDayIsRecordedAndEarnsStars()
+        {
+            using (var run = ClassicMatchTests.Start())
+            {
+                SetServerTime(run.Game, Day(4));
+                Assert.Equal(-1, run.Game.PlayerData.currentKothScore);
+                var match = new SportsMatchEndTests.Match(run, Utils.LevelTheme.Football, Utils.SportsType.Football, true, null, Utils.GameMode.FootballKoth);
+                run.Frames(1);
+                Assert.Equal(4, run.Game.kothChallengeManager.GetKothChallenge().id);
+                match.UI.OnTutorialButtonClick();
+
+                for (int i = 0; i < 5 && !run.Game.gameEnded; i++)
+                {
+                    run.Frames(60);
+                    match.Goal(1);
+                    run.Frames(1);
+                }
+
+                Assert.True(run.Game.gameEnded);
+                Assert.InRange(run.Game.PlayerData.currentKothScore, 100, 4000);
+                KothChallengeManager koth = run.Game.kothChallengeManager;
+                Assert.True(koth.AwardCoins || koth.AwardTickets || koth.AwardUpgradePoints);
+            }
         }
 
         [Theory]

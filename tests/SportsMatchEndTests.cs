@@ -29,7 +29,7 @@ namespace Tests
         }
 
         /// <summary>A match scene as car selection starts it, on arena 5 made of the given sport.</summary>
-        sealed class Match
+        internal sealed class Match
         {
             public GameRun Run;
             public FootballScene Scene;
@@ -39,7 +39,7 @@ namespace Tests
             // The pitch's score counter: with continuous matches off each goal's new round brings a new one.
             public ScoreCounter Counter { get { return UnityEngine.Object.FindObjectOfType<ScoreCounter>(); } }
 
-            public Match(GameRun run, Utils.LevelTheme theme, Utils.SportsType sport, bool cpu, Action<GameObject> level = null)
+            public Match(GameRun run, Utils.LevelTheme theme, Utils.SportsType sport, bool cpu, Action<GameObject> level = null, Utils.GameMode mode = Utils.GameMode.Football)
             {
                 Run = run;
                 var arena = (GameObject)Resources.Load("Levels/Level5");
@@ -53,6 +53,8 @@ namespace Tests
                 pitch.sportsType = sport;
                 Launcher(pitch.ballLauncher);
                 ClassicMatchTests.HandOn(run, cpu);
+                // A mode the main menu starts (king of the hill) sets its own mode on the way.
+                run.Game.matchSettings.gameMode = mode;
 
                 SportsMatchTests.Match.MakeBallPrefabs();
                 var camera = new GameObject("Main Camera", typeof(Camera), typeof(CameraResizer));
@@ -213,7 +215,7 @@ namespace Tests
 
         // Goal after goal for one side, each after the next round has begun (with continuous matches off a goal
         // ends the round and the next is loaded two seconds later, in slow motion).
-        static void PlayToTheEnd(Match match, int scorer)
+        internal static void PlayToTheEnd(Match match, int scorer)
         {
             for (int goal = 0; goal < match.Run.Game.matchLength; goal++)
             {
