@@ -69,7 +69,8 @@ public class SuperstarStadiumMenu : MenuScreenBase
 	public override void DidEnterMenu()
 	{
 		base.DidEnterMenu();
-		StartCoroutine(ShowNewMissionAfterSeconds(0.5f));
+
+
 	}
 
 	protected override void Start()

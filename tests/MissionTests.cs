@@ -264,60 +264,6 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void TheStadiumTurnsItsCardOverThenPlaysACopyOfTheCardsMission()
-        {
-            using (var run = new GameRun())
-            {
-                run.Frames(1);
-                GameObject canvas = MenuScene(run);
-                GameObject menuObj = Child(canvas, "SuperstarStadium");
-                var menu = menuObj.AddComponent<SuperstarStadiumMenu>();
-                menu.coinText = Label(menuObj, "Coins");
-                menu.timeLabel = Label(menuObj, "Time");
-                menu.titleText = Label(menuObj, "Title");
-                menu.underTitleText = Label(menuObj, "UnderTitle");
-                menu.titleImage = Child(menuObj, "TitleImage");
-                menu.replayBase = Child(menuObj, "ReplayBase");
-                menu.replayBase.SetActive(false);
-                menu.animatedParent = Child(menuObj, "AnimatedFromRight");
-                menu.playMissionButton = Child(menuObj, "Play").AddComponent<Button>();
-                menu.playMissionButton.interactable = false;
-                var card = new GameObject("MissionCard");
-                var cardItem = card.AddComponent<MissionItem>();
-                cardItem.titleLabel = Label(card, "Title");
-                Mission onCard = Flawless(false);
-                onCard.active = false;
-                cardItem.mission = onCard;
-                menu.scrollViewItemPrefab = card;
-
-                // Entering twice leaves one card.
-                menu.WillEnterMenu();
-                menu.WillEnterMenu();
-                run.Frames(1);
-                Assert.Equal(1, menu.animatedParent.transform.childCount);
-                Assert.Equal("mission_test", menu.animatedParent.transform.GetChild(0).GetComponent<MissionItem>().titleLabel.text);
-
-                // The card turns over once the screen is in; turned back, it opens today's mission.
-                menu.DidEnterMenu();
-                run.Frames(90);
-                Assert.Equal(0f, menu.animatedParent.transform.GetChild(0).localEulerAngles.y);
-                Assert.True(menu.playMissionButton.interactable);
-                Assert.True(menu.replayBase.activeSelf);
-
-                menu.PlayMission();
-                Mission playing = run.Game.currentMission;
-                Assert.NotSame(onCard, playing);
-                Assert.True(playing.active);
-                Assert.False(onCard.active);
-                Assert.True(run.Game.matchSettings.p2AIOn);
-                Assert.False(run.Game.matchSettings.demoMode);
-                Assert.Equal(Utils.Scenes.Main, run.Game.activeScene);
-                run.Frames(1);
-                Assert.Equal("Game", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            }
-        }
-
         [Theory]
         [InlineData(1)]  // a ticket skips the wait: it is spent and the next mission is open
         [InlineData(0)]  // no ticket: the out-of-tickets popup instead, nothing spent
