@@ -43,6 +43,17 @@ namespace Tests
             return log.ToString();
         }
 
+        /// <summary>The errors and exceptions the game logs while the action runs.</summary>
+        public static string ErrorLog(Action action)
+        {
+            TextWriter error = Console.Error;
+            var log = new StringWriter();
+            Console.SetError(log);
+            try { action(); }
+            finally { Console.SetError(error); }
+            return log.ToString();
+        }
+
         public void Dispose()
         {
             EngineLoop.RunFrames(0);

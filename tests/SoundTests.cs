@@ -53,7 +53,7 @@ namespace Tests
         public void TheSettingsSwitchesMuteAndRestoreTheMusicAndTheEffects()
         {
             Sound started = null;
-            string log = ErrorLog(() => { started = new Sound(); started.Run.Frames(1); });
+            string log = GameRun.ErrorLog(() => { started = new Sound(); started.Run.Frames(1); });
             Assert.DoesNotContain("Exception", log);
             using (var s = started)
             {
@@ -169,7 +169,7 @@ namespace Tests
             using (var s = new Sound("kick"))
             {
                 s.Run.Frames(1);
-                string log = ErrorLog(() =>
+                string log = GameRun.ErrorLog(() =>
                 {
                     s.Audio.PlayRandomFXOneShot("nope");
                     s.Audio.FXPlayOneShot("gone", 1f);
@@ -266,7 +266,7 @@ namespace Tests
                 s.Run.Frames(1);
                 AudioManager audio = s.Audio;
                 audio.ChangeMusic("basic_loop");
-                string log = ErrorLog(() =>
+                string log = GameRun.ErrorLog(() =>
                 {
                     audio.ChangeMusic("no_song");
                     audio.ChangeMusicTo(Utils.LevelTheme.Icehockey);
@@ -316,16 +316,6 @@ namespace Tests
                 Assert.Equal(-80f, s.Level("fxVol"));
                 Assert.Equal(-80f, s.Level("carEngineVol"));
             }
-        }
-
-        static string ErrorLog(Action action)
-        {
-            TextWriter error = Console.Error;
-            var log = new StringWriter();
-            Console.SetError(log);
-            try { action(); }
-            finally { Console.SetError(error); }
-            return log.ToString();
         }
 
         // The game started with the named clips under Resources/Audio (a tenth of a second each).

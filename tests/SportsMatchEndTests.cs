@@ -241,7 +241,7 @@ namespace Tests
                 match.UI.OnTutorialButtonClick();
                 int coins = run.Game.PlayerData.coins;
 
-                string errors = ErrorLog(() =>
+                string errors = GameRun.ErrorLog(() =>
                 {
                     PlayToTheEnd(match, 1);
                     CarBehavior cpu = match.Scene.cars[1];
@@ -266,7 +266,7 @@ namespace Tests
                 Assert.Equal(coins + 10, run.Game.PlayerData.coins);
                 Assert.True(match.UI.panelGameOverMenu.activeSelf);
                 Assert.True(match.UI.retryButton.activeSelf);
-                errors = ErrorLog(() =>
+                errors = GameRun.ErrorLog(() =>
                 {
                     match.UI.panelGameOverMenu.GetComponent<GameOverPanel>().OnClickBack();
                     run.Frames(2);
@@ -281,16 +281,6 @@ namespace Tests
         static ICarController ControllerOf(CarBehavior car)
         {
             return (ICarController)typeof(CarBehavior).GetField("_controller", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(car);
-        }
-
-        static string ErrorLog(Action action)
-        {
-            System.IO.TextWriter error = Console.Error;
-            var log = new System.IO.StringWriter();
-            Console.SetError(log);
-            try { action(); }
-            finally { Console.SetError(error); }
-            return log.ToString();
         }
 
         // Who wins, against the computer or another player: the statistics, the reward and what the bobble head says.
