@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -117,8 +118,8 @@ namespace Tests
             }
         }
 
-        /// <summary>The menu scene opened on its main menu, with a car selection screen to go on to.</summary>
-        internal static MenuTests.MenuScene MainMenuScene()
+        /// <summary>The menu scene opened on its main menu, with a car selection screen to go on to, and what else a test adds.</summary>
+        internal static MenuTests.MenuScene MainMenuScene(Action<MenuTests.MenuScene> more = null)
         {
             return new MenuTests.MenuScene(s =>
             {
@@ -132,6 +133,7 @@ namespace Tests
                 main.singlePlayerButton = s.Child("SinglePlayer", screen);
                 main.kothButton = s.Child("Koth", screen);
                 s.Handler.carSelectionMenuObj = s.Screen<MenuScreenBase>("CarSelection");
+                if (more != null) more(s);
             });
         }
 

@@ -607,17 +607,8 @@ namespace Tests
             using (var run = new GameRun())
             {
                 run.Frames(1);
-                MenuScene scene = new MenuScene(s =>
+                MenuScene scene = CarSelectionTests.MainMenuScene(s =>
                 {
-                    UnityEngine.Object.DestroyImmediate(s.Handler.mainMenuObj);
-                    GameObject screen = s.Handler.mainMenuObj = s.Screen<MainMenu>("Main");
-                    MainMenu menu = screen.GetComponent<MainMenu>();
-                    menu.testingMenu = s.Child("TestingMenu", screen);
-                    menu.missionsButton = s.Child("Missions", screen);
-                    menu.coinButton = s.Child("Coins", screen);
-                    menu.logo = s.Child("Logo", screen);
-                    menu.singlePlayerButton = s.Child("SinglePlayer", screen);
-                    menu.kothButton = s.Child("Koth", screen);
                     s.Handler.modeSelection2PMenuObj = s.Screen<MenuScreenBase>("ModeSelection2P");
                     s.Handler.infoPopupPrefab = PopupPrefab<Popup>(s, "InfoPopup");
                 });
