@@ -369,7 +369,7 @@ public class ScoreCounter : MonoBehaviour
             }
         }
 
-        if (gameManager.matchSettings.gameMode == Utils.GameMode.Football || gameManager.matchSettings.gameMode == Utils.GameMode.Multiplayer)
+        if (gameManager.matchSettings.gameMode == Utils.GameMode.Football || (gameManager.matchSettings.gameMode == Utils.GameMode.Multiplayer && NetworkServer.active))
         {
             sceneScript.GoalScored(player);
             Invoke("RespawnBall", ballRespawnTime);
