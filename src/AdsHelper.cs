@@ -108,12 +108,13 @@ public class AdsHelper : SingletonBase<AdsHelper> {
 	}
 
     /// <summary>
-    /// No reward state is set here, so RewardPlayer acts on whatever the last ShowRewardedAd
-    /// stored.
+    /// Clears the stored reward type and delegate, so RewardPlayer pays nothing for a plain ad.
     /// </summary>
     public void ShowAd()
     {
 		if (IsAdReady()) {
+			_del = null;
+			_currentAdRewardType = AdRewardType.None;
 			activeNetwork.Show ();
             SingletonBase<AudioManager>.Instance.MuteFX();
             SingletonBase<AudioManager>.Instance.MuteMusic();
