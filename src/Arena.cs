@@ -116,7 +116,7 @@ public class Arena : MonoBehaviour {
         }
 
         //if level is mirrored but rotation has not been done, switch the spawns
-        if (_baseScene.LevelMirrored && mirroringType == Utils.LevelMirroringType.Rotate && !NetworkClient.active)
+        if (_baseScene.LevelMirrored && mirroringType == Utils.LevelMirroringType.Rotate && NetworkClient.active)
         {
             // Throws when either Spawn1 or Spawn2 is missing.
             var tmp = _spawn1.position;
