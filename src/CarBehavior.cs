@@ -824,8 +824,9 @@ public class CarBehavior : MonoBehaviour
 
             if (circleCol != null)
             {
-                // This writes to the shared physics material, so every collider that uses the same
-                // material gets this friction, including colliders on other cars.
+                // Each tyre gets its own copy of the physics material, so this friction applies
+                // only to this car's collider.
+                circleCol.sharedMaterial = Instantiate(circleCol.sharedMaterial);
                 circleCol.sharedMaterial.friction = difficultyMultiplier * tyreFriction;
             }
         }
