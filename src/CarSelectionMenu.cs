@@ -139,6 +139,7 @@ public class CarSelectionMenu : MenuScreenBase
             // The right arrow moves the tutorial to phase 11 and unlocks the controls.
             RightArrowForLevels.onClick.AddListener(() =>
             {
+                if (_gman.PlayerData.gamePhase != 10) return;
                 _gman.PlayerData.gamePhase = 11;
 
                 if(!LeftArrowForLevels.IsInteractable())
@@ -400,7 +401,7 @@ public class CarSelectionMenu : MenuScreenBase
             chooseHelmetButton.GetComponent<SoundButton>().spriteState = tempSprite;
             chooseHelmetButton.GetComponent<Image>().sprite = helmetUpImage;
             scrollViewCarsBlue.SetActive(true);
-            scrollViewCarsRed.SetActive(true);
+            scrollViewCarsRed.SetActive(!_gman.matchSettings.p2AIOn);
         }
         else
         {
