@@ -234,10 +234,10 @@ public class ClassicModeUI : MonoBehaviour
             if (player == 1)
             {
                 // Must use the same mirrored index as the star lit above so the spinner lands on
-                // it; unlike above, there is no bounds check here.
+                // it; scores outside the star array skip the spinner, as above.
                 int starIndex = (!NetworkServer.active && NetworkClient.active) ? p1BlancStars.Length - 1 - index : index;
 
-                if (QualitySettingsManager.Instance.GetQualityLevel() != 0)
+                if (index >= 0 && index < p1ScoreStars.Length && QualitySettingsManager.Instance.GetQualityLevel() != 0)
                 {
                     // Show blue spinner
                     ShowSpinnerAtPosition(blueSpinner, p1ScoreStars[starIndex].transform.position);
@@ -247,7 +247,7 @@ public class ClassicModeUI : MonoBehaviour
             {
                 int starIndex = (!NetworkServer.active && NetworkClient.active) ? index : p2BlancStars.Length - 1 - index;
 
-                if (QualitySettingsManager.Instance.GetQualityLevel() != 0)
+                if (index >= 0 && index < p2ScoreStars.Length && QualitySettingsManager.Instance.GetQualityLevel() != 0)
                 {
                     // Show red spinner
                     ShowSpinnerAtPosition(redSpinner, p2ScoreStars[starIndex].transform.position);
