@@ -11,6 +11,11 @@ public class CollectableHandler : MonoBehaviour {
 	void Start () {
 		_currentObjectIndex = 0;
 		for(int i = 0; i < collectables.Length; i++) {
+			if(collectables[i] == null) {
+				if(i == _currentObjectIndex)
+					_currentObjectIndex++;
+				continue;
+			}
 			collectables[i].GetComponent<CollectableItemBehavior>().handler = this;
 			if(i != _currentObjectIndex) {
 				collectables[i].SetActive(false);
