@@ -171,7 +171,7 @@ public class Cowball : Football {
         movementActive = false;
 
         foreach (PolygonCollider2D col in legColliders)
-            col.enabled = true;
+            col.enabled = false;
     }
 
     private IEnumerator MoveLegs()
