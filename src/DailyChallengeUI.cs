@@ -154,16 +154,21 @@ public class DailyChallengeUI : MonoBehaviour
     {
         DateTime serverTime = SingletonBase<GameManager>.Instance.GetServerOrDeviceTime();
         TimeSpan span;
+        bool expired = false;
 
         if (DateTime.Compare(SingletonBase<GameManager>.Instance.CurrentDailyChallenge.deadline, serverTime) < 0)
         {
             span = new TimeSpan(0, 0, 0, 0);
+            expired = true;
             GameManager theManager = SingletonBase<GameManager>.Instance;
             theManager.UpdateDailySportsChallenge();
             // Redraws for the new challenge; if it is already complete this starts a fresh
             // countdown coroutine.
-            RefreshContent(theManager.CurrentDailyChallenge.status >= theManager.CurrentDailyChallenge.requirement);
-            return true;
+            if (DateTime.Compare(theManager.CurrentDailyChallenge.deadline, serverTime) >= 0)
+            {
+                RefreshContent(theManager.CurrentDailyChallenge.status >= theManager.CurrentDailyChallenge.requirement);
+                return true;
+            }
         }
         else
         {
@@ -176,6 +181,6 @@ public class DailyChallengeUI : MonoBehaviour
         string localized = SingletonBase<LocalizationManager>.Instance.GetFormattedString("new_daily_challenge_in", timeString);
 
         challengeDescriptionText.gameObject.GetComponent<Text>().text = localized;
-        return false;
+        return expired;
     }
 }

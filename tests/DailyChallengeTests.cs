@@ -91,6 +91,12 @@ namespace Tests
                 Assert.Equal(1, gm.PlayerData.statistics.DailyChallengesCompleted);
                 Assert.Null(template.endConditions);
                 Assert.Null(gm.CurrentDailyChallenge.instantiationAction);
+
+                // Shown again once its time is up: the countdown to the next challenge stops at zero.
+                gm.CurrentDailyChallenge.deadline = gm.GetServerOrDeviceTime().AddSeconds(-1);
+                ui.ShowDailyChallengePopUp();
+                run.Frames(70);
+                Assert.Equal(SingletonBase<LocalizationManager>.Instance.GetFormattedString("new_daily_challenge_in", "00:00:00"), ui.challengeDescriptionText.GetComponent<Text>().text);
             }
         }
 
