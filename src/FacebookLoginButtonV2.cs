@@ -30,7 +30,7 @@ public class FacebookLoginButtonV2 : MonoBehaviour {
 			OnboardingBlackLayer obl = FindObjectOfType<MenuHandler>().BlackLayer.GetComponent<OnboardingBlackLayer>();
 			obl.ignorePhase = false;
 			obl.gameObject.SetActive(false);
-			OnboardingPopup.SetActive(true);
+			OnboardingPopup.SetActive(false);
 		}
 
 		// Already signed in: open the social page and stop. The native app link is used only when
