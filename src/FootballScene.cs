@@ -133,10 +133,8 @@ public class FootballScene : ClassicScene
             {
                 // Sudden death was forced on, for example by a mission setting. It starts at once
                 // with the launcher sped up, but only when a launcher exists.
-                if (!suddenDeathStarted)
+                if (!suddenDeathStarted && _scoreCounter.ballLauncher != null)
                 {
-                    if (_scoreCounter.ballLauncher == null)
-                        return;
                     _scoreCounter.ballLauncher.GetComponent<BallLauncher>().SpeedUpSuddenDeath();
                     SuddenDeathBallInterval = 0.8f;
 
@@ -294,7 +292,8 @@ public class FootballScene : ClassicScene
         StopCoroutine(SpawnSuddenDeathBalls());
         // Empties the launcher queue before the balls are destroyed, so no queued ball appears
         // after the cleanup.
-        _scoreCounter.ballLauncher.GetComponent<BallLauncher>().ClearQueue();
+        if (_scoreCounter.ballLauncher != null)
+            _scoreCounter.ballLauncher.GetComponent<BallLauncher>().ClearQueue();
         for (int i = 0; i < _scoreCounter.spawnedSuddenDeathBalls.Count; i++)
         {
             if (_scoreCounter.spawnedSuddenDeathBalls[i] != null)
