@@ -886,8 +886,19 @@ public partial class GameManager : SingletonBase<GameManager>
 			}
 			Utils.Binary.AheadBinaryFormatter bf = new Utils.Binary.AheadBinaryFormatter();
 			FileStream file = File.Open(Application.persistentDataPath + "/" + saveFileName, FileMode.Open);
-			this.PlayerData = (PlayerDataObject)bf.Deserialize(file);
-			file.Close();
+			try
+			{
+				this.PlayerData = (PlayerDataObject)bf.Deserialize(file);
+			}
+			catch (Exception)
+			{
+				Debug.LogError("Save file could not be read");
+				this.PlayerData = null;
+			}
+			finally
+			{
+				file.Close();
+			}
 		}
 		
 		if (!newSaveFileAvailable)
@@ -1341,7 +1352,7 @@ public partial class GameManager : SingletonBase<GameManager>
 	#region mission methods
 	public int MissionOffsetForDate(DateTime date)
 	{
-		DateTime internalStart = Convert.ToDateTime("04/26/2016");
+		DateTime internalStart = new DateTime(2016, 4, 26);
 		DateTime currDate = date.Date;
 		TimeSpan dayOffsetSpan = currDate - internalStart;
 		int dayOffset = dayOffsetSpan.Days;

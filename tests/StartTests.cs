@@ -41,6 +41,14 @@ namespace Tests
                 Assert.Equal(2, run.Game.PlayerData.giftsGotten["friend"]);
                 Assert.Equal(50, run.Game.CurrentDailyChallenge.CoinRewardAmount());
                 Assert.True(File.Exists(Path.Combine(run.Folder, "backup1")));
+
+                // A save that can't be read: the game starts afresh.
+                EngineLoop.RunFrames(0);
+                File.WriteAllBytes(Path.Combine(run.Folder, "gamedatau"), new byte[] { 1, 2, 3 });
+                Player.Program.Start();
+
+                Assert.True(run.Game.FirstRun);
+                Assert.Equal(200, run.Game.PlayerData.coins);
             }
         }
     }
