@@ -79,8 +79,8 @@ public class GoalResizer: MonoBehaviour {
 
 	IEnumerator Resizer() {
 		while(resize) {
-			// Applies the current size first and steps afterwards, so the final NewSize is applied
-			// one frame after it is reached.
+			// Applies the current size first and steps afterwards, and applies the final NewSize
+			// as soon as it is reached.
 			if(CurrentSize != NewSize) {
 				goal = transform.GetChild(0).gameObject;
 
@@ -128,6 +128,9 @@ public class GoalResizer: MonoBehaviour {
 					if(CurrentSize < NewSize)
 						CurrentSize = NewSize;
 				}
+
+				if(CurrentSize == NewSize)
+					ResizeGoal(CurrentSize);
 
 				yield return null;
 			} else {
