@@ -39,9 +39,9 @@ public class InactivateAfterDelay : MonoBehaviour
 
     private void Update()
     {
-        // Dividing by timeScale keeps lifeTime in real seconds. At timeScale 0.5, a lifeTime of 2
+        // Unscaled delta time keeps lifeTime in real seconds. At timeScale 0.5, a lifeTime of 2
         // still takes 2 seconds.
-        timer += Time.deltaTime * (1f / Time.timeScale);
+        timer += Time.unscaledDeltaTime;
 
         // The fade curve is sampled over 0 to 1 across lifeTime.
         SetGraphicsAlpha(fade.Evaluate(timer / lifeTime));
