@@ -585,6 +585,7 @@ public class LadderScrollView : ScrollRect
 						// is not changed and nothing is saved here.
 						OnBoardingOKButton.gameObject.SetActive(false);
 						OnBoardingBubble3.SetActive(false);
+						horizontal = true;
 						blv2.ResetHighlight();
 						SingletonBase<GameManager>.Instance.PlayerData.LadderOnboardingShown = true;
 					}
