@@ -67,6 +67,7 @@ public class MissionMenu : MenuScreenBase
                     _gman.PlayerData.pushNotificationTurnedDown = _gman.GetServerOrDeviceTime();
                     pop.Hide();
                 });
+            MenuHandlerScript.ShowPopup(pop, true);
         }
     }
 
