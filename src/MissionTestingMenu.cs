@@ -172,9 +172,8 @@ public class MissionTestingMenu : MonoBehaviour
 			
 			case 8:
 				SingletonBase<GameManager>.Instance.currentDay++;
-				// Day wraps after 31 no matter the month, so it can reach 31 in a shorter month;
-				// Update then builds a DateTime from it, and that throws.
-				if (SingletonBase<GameManager>.Instance.currentDay > 31)
+				// Day wraps after the last day of the current month.
+				if (SingletonBase<GameManager>.Instance.currentDay > System.DateTime.DaysInMonth(SingletonBase<GameManager>.Instance.currentYear, SingletonBase<GameManager>.Instance.currentMonth))
 					SingletonBase<GameManager>.Instance.currentDay = 1;
 
 				break;
@@ -229,6 +228,7 @@ public class MissionTestingMenu : MonoBehaviour
 		// The season end shown is the start date plus SeasonLength days, e.g. a 7-day season
 		// starting on the 1st ends on the 8th.
 		CurrentSeasonEnd.text = SingletonBase<GameManager>.Instance.PlayerData.seasonStartDate.AddDays(SingletonBase<GameManager>.Instance.SeasonLength).ToString();
+		SingletonBase<GameManager>.Instance.currentDay = Mathf.Min(SingletonBase<GameManager>.Instance.currentDay, System.DateTime.DaysInMonth(SingletonBase<GameManager>.Instance.currentYear, SingletonBase<GameManager>.Instance.currentMonth));
 		YearText.text = SingletonBase<GameManager>.Instance.currentYear.ToString();
 		MonthText.text = SingletonBase<GameManager>.Instance.currentMonth.ToString();
 		DayText.text = SingletonBase<GameManager>.Instance.currentDay.ToString();
