@@ -202,7 +202,7 @@ public class Plane : MonoBehaviour
                 {
                     // Torque magnitude grows with |rotation|, so it fades as the angle approaches
                     // zero.
-                    if ((PlaneBody.rotation > targetRot) == (PlaneBody.angularVelocity > 0))
+                    if ((PlaneBody.rotation > targetRot) == (PlaneBody.angularVelocity < 0))
                     {
                         //rotating in the right direction, less force
                         slowRotation = AutoRotationForceMultiplier * 80000 * Mathf.Abs(PlaneBody.rotation);
