@@ -138,12 +138,12 @@ public class ReplayVideoRequest
 			}
 			
 			filtersSB.Append("\"created_at\":{\"gt\":\"");
-			// Parts are not zero-padded: 5 March 2024 is written as "2024-3-5".
+			// Month and day are zero-padded: 5 March 2024 is written as "2024-03-05".
 			filtersSB.Append(since.Year);
 			filtersSB.Append("-");
-			filtersSB.Append(since.Month);
+			filtersSB.Append(since.Month.ToString("D2"));
 			filtersSB.Append("-");
-			filtersSB.Append(since.Day);
+			filtersSB.Append(since.Day.ToString("D2"));
 			filtersSB.Append("T00:00:00.000Z\"}");
 			atLeastOneFilterAdded = true;
 		}
