@@ -574,6 +574,7 @@ public class ScoreCounter : MonoBehaviour
         if (ball != null)
             Destroy(ball.gameObject);
         ball = SpawnBall(type);
+        currentBall = ball;
     }
 
     public void OnDestroy()
