@@ -53,6 +53,9 @@ namespace Tests
                 Assert.StartsWith("yo_defeat_me%", gm.PlayerData.completedDailyChallenges[0]);
                 TimeSpan wait = gm.PlayerData.newSportsChallengeTime - Noon;
                 Assert.InRange(wait.TotalMinutes, 30, 31);
+                challenge.IncreaseConditionTypeBy(Mission.EndConditionType.FootballGoals, 1);
+                Assert.Equal(stars + 1, gm.PlayerData.currentLeagueStars);
+                Assert.Single(gm.PlayerData.completedDailyChallenges);
 
                 SetServerTime(gm, Noon.AddMinutes(29));
                 gm.UpdateDailySportsChallenge(false);

@@ -128,20 +128,22 @@ namespace Serializer
         }
 
         /// <summary>
-        /// Only the exact type matches here; the group types have no effect. Every victory
-        /// condition reaching its goal calls Complete again.
+        /// Only the exact type matches here; the group types have no effect. Complete is
+        /// called once, when all victory conditions have reached their goals.
         /// </summary>
         public void IncreaseConditionTypeBy(Mission.EndConditionType type, int amount)
         {
             GameManager gm = GameManager.Instance;
+            bool wasComplete = AllVictoryConditionsMet();
 
             foreach (Mission.EndCondition e in endConditions)
             {
                 if (e.type == type)
                 {
                     e.amountComplete += amount;
-                    if (e.amountComplete >= e.amountRequired && e.victoryCondition == true)
+                    if (!wasComplete && e.victoryCondition == true && AllVictoryConditionsMet())
                     {
+                        wasComplete = true;
                         Complete();
                     }
                     if (e.victoryCondition)
@@ -150,6 +152,18 @@ namespace Serializer
                     }
                 }
             }
+        }
+
+        private bool AllVictoryConditionsMet()
+        {
+            foreach (Mission.EndCondition e in endConditions)
+            {
+                if (e.victoryCondition && e.amountComplete < e.amountRequired)
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         public void Reset()
