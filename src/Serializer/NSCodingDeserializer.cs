@@ -309,7 +309,7 @@ namespace Serializer
             var lengthOfLength = lengthTuple.Item2;
             
             int offset = objectOffsets[referenceNumber];
-            int byteCount = (int)Math.Pow(2, length);
+            int byteCount = (int)length + 1;
             ulong result = ReadULong(data, offset + 1 + lengthOfLength, byteCount);
             DebugLog("UID value " + result);
 
@@ -383,7 +383,7 @@ namespace Serializer
         }
 
         private void DebugLog(String value) {
-            Console.WriteLine(new string(' ', objectDepth) + value);
+            Console.WriteLine(new string(' ', Math.Max(0, objectDepth)) + value);
         }
     }
 }
