@@ -25,7 +25,7 @@ public class SingletonBase<T> : MonoBehaviour where T : MonoBehaviour
 
 	private void Awake()
 	{
-		if (instance == null)
+		if (instance == null || instance == this)
 		{
 			instance = this as T;
 			DontDestroyOnLoad(gameObject);
