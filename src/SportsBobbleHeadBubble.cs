@@ -94,7 +94,7 @@ public class SportsBobbleHeadBubble : MonoBehaviour {
                 CrossPromoBubble.SetActive(false);
                 OnboardBubble.SetActive(false);
                 // Text1 is rebound only for Normal, CrossPromo and Onboard. Other bubbles keep the
-                // previous target, and Onboard reads its text from the cross-promo bubble.
+                // previous target.
                 Text1 = NormalBubble.GetComponentInChildren<Text>();
                 break;
             case SpeechBubble.Reward:
@@ -134,7 +134,7 @@ public class SportsBobbleHeadBubble : MonoBehaviour {
                 RewardBubbleIpad.SetActive(false);
                 CrossPromoBubble.SetActive(false);
                 OnboardBubble.SetActive(true);
-                Text1 = CrossPromoBubble.GetComponentInChildren<Text>();
+                Text1 = OnboardBubble.GetComponentInChildren<Text>();
                 break;
         }
     }
