@@ -59,9 +59,9 @@ public class SportsBobbleHeadManager : MonoBehaviour {
 		// the plain text set below.
 		if(addToDesc == string.Empty){
 			Bubble.GetComponent<SportsBobbleHeadBubble>().RewardBubble.transform.GetChild(0).GetComponent<LocalizedLabel>().SetKey(title, titleReplace);
-			Bubble.GetComponent<SportsBobbleHeadBubble>().RewardBubble.transform.GetChild(1).GetComponent<LocalizedLabel>().SetKey(desc, descReplace);
+			GetOrAddLabel(Bubble.GetComponent<SportsBobbleHeadBubble>().RewardBubble.transform.GetChild(1)).SetKey(desc, descReplace);
 			Bubble.GetComponent<SportsBobbleHeadBubble>().RewardBubbleIpad.transform.GetChild(0).GetComponent<LocalizedLabel>().SetKey(title, titleReplace);
-			Bubble.GetComponent<SportsBobbleHeadBubble>().RewardBubbleIpad.transform.GetChild(1).GetComponent<LocalizedLabel>().SetKey(desc, descReplace);
+			GetOrAddLabel(Bubble.GetComponent<SportsBobbleHeadBubble>().RewardBubbleIpad.transform.GetChild(1)).SetKey(desc, descReplace);
 		}
 		else{
 			Bubble.GetComponent<SportsBobbleHeadBubble>().RewardBubble.transform.GetChild(0).GetComponent<LocalizedLabel>().SetKey(title, titleReplace);
@@ -73,6 +73,15 @@ public class SportsBobbleHeadManager : MonoBehaviour {
 			Bubble.GetComponent<SportsBobbleHeadBubble>().RewardBubble.transform.GetChild(1).GetComponent<Text>().text = SingletonBase<LocalizationManager>.Instance.GetString(desc) + addToDesc;
 			Bubble.GetComponent<SportsBobbleHeadBubble>().RewardBubbleIpad.transform.GetChild(1).GetComponent<Text>().text = SingletonBase<LocalizationManager>.Instance.GetString(desc) + addToDesc;
 		}
+	}
+	private LocalizedLabel GetOrAddLabel(Transform child)
+	{
+		LocalizedLabel label = child.GetComponent<LocalizedLabel>();
+		if(label == null)
+		{
+			label = child.gameObject.AddComponent<LocalizedLabel>();
+		}
+		return label;
 	}
 	public Button SetButton(SportsBobbleHeadBubble.BubbleButton type)
 	{
