@@ -29,6 +29,7 @@ public class SportsHudScript : MonoBehaviour {
 	private float time;
 	private Shadow shadow;
 	private bool hide;
+	private bool started;
 	// Use this for initialization
 	void Start () {
 		startScale = timeText.transform.localScale;
@@ -41,9 +42,15 @@ public class SportsHudScript : MonoBehaviour {
 		}
 		StartCoroutine(checkStatus());
 		StartCoroutine(Pulse());
+		started = true;
 	}
 	
-	
+	void OnEnable(){
+		if(started){
+			StartCoroutine(checkStatus());
+			StartCoroutine(Pulse());
+		}
+	}
 	
 	public void UpdateTime(float time, bool timeDecreases = false){
 		// Coming back from Hide or from the fade resets alpha to fully opaque right away, instead
