@@ -1,6 +1,7 @@
 using UnityEngine;
 using Serializer;
 using System;
+using System.Globalization;
 
 
 /// <summary>
@@ -144,19 +145,19 @@ public class SportsMissionManager : SingletonBase<SportsMissionManager>
 				CertainCarForYou(int.Parse(setting.param));
 				break;
 			case Mission.MissionSettingType.ScaleCars:
-				ScaleCars(float.Parse(setting.param), 0); // 0 for all cars
+				ScaleCars(float.Parse(setting.param, CultureInfo.InvariantCulture), 0); // 0 for all cars
 				break;
 			case Mission.MissionSettingType.ScaleCarForEnemy:
-				ScaleCars(float.Parse(setting.param), 2); // 2 for enemy car
+				ScaleCars(float.Parse(setting.param, CultureInfo.InvariantCulture), 2); // 2 for enemy car
 				break;
 			case Mission.MissionSettingType.ScaleCarForYou:
-				ScaleCars(float.Parse(setting.param), 1); // 1 for your car
+				ScaleCars(float.Parse(setting.param, CultureInfo.InvariantCulture), 1); // 1 for your car
 				break;
 			case Mission.MissionSettingType.ScaleBalls:
-				ScaleBalls(float.Parse(setting.param));
+				ScaleBalls(float.Parse(setting.param, CultureInfo.InvariantCulture));
 				break;
 			case Mission.MissionSettingType.Timed:
-				Timed(float.Parse(setting.param));
+				Timed(float.Parse(setting.param, CultureInfo.InvariantCulture));
 				break;
 			case Mission.MissionSettingType.Level:
 				SetLevel(setting.param);

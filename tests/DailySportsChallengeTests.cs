@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using Serializer;
 using UnityEngine;
 using UnityEngine.UI;
@@ -69,32 +71,41 @@ namespace Tests
             }
         }
 
+        // Played on a device that writes decimals with a comma: the rival's car sizes still read as written.
         [Fact]
         public void ARedRivalAtTheCurrentStarsIsOfferedAndBeatingItMarksItDefeated()
         {
-            using (var run = new GameRun())
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
             {
-                GameManager gm = Start(run);
-                gm.PlayerData.gamePhase = 3;
-                gm.PlayerData.currentLeagueStars = 12;
-                gm.PlayerData.redRivals = new[]
+                using (var run = new GameRun())
                 {
-                    new RedRival { carId = 7, starAmount = 12, titleKey = "rival_title", descriptionKey = "rival_text" },
-                };
+                    GameManager gm = Start(run);
+                    gm.PlayerData.gamePhase = 3;
+                    gm.PlayerData.currentLeagueStars = 12;
+                    gm.PlayerData.redRivals = new[]
+                    {
+                        new RedRival { carId = 7, starAmount = 12, titleKey = "rival_title", descriptionKey = "rival_text" },
+                    };
 
-                gm.UpdateDailySportsChallenge(true);
-                DailySportsChallenge challenge = gm.CurrentSportsMission;
-                Assert.True(challenge.isRedRivalChallenge);
-                Assert.Equal("rival_title", challenge.titleKey);
-                SingletonBase<SportsMissionManager>.Instance.SetupMissionParameters();
-                Assert.Equal(7, gm.matchSettings.p2Car);
+                    gm.UpdateDailySportsChallenge(true);
+                    DailySportsChallenge challenge = gm.CurrentSportsMission;
+                    Assert.True(challenge.isRedRivalChallenge);
+                    Assert.Equal("rival_title", challenge.titleKey);
+                    SingletonBase<SportsMissionManager>.Instance.SetupMissionParameters();
+                    Assert.Equal(7, gm.matchSettings.p2Car);
+                    Assert.Equal(1.6f, gm.matchSettings.p1Scale);
+                    Assert.Equal(0.6f, gm.matchSettings.p2Scale);
 
-                challenge.IncreaseConditionTypeBy(Mission.EndConditionType.FootballFlawlessVictory, 1);
+                    challenge.IncreaseConditionTypeBy(Mission.EndConditionType.FootballFlawlessVictory, 1);
 
-                Assert.True(gm.PlayerData.redRivals[0].defeated);
-                Assert.Equal(4, gm.PlayerData.gamePhase);
-                Assert.Equal(15, gm.PlayerData.currentLeagueStars);
+                    Assert.True(gm.PlayerData.redRivals[0].defeated);
+                    Assert.Equal(4, gm.PlayerData.gamePhase);
+                    Assert.Equal(15, gm.PlayerData.currentLeagueStars);
+                }
             }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         [Fact]
