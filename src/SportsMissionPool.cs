@@ -219,9 +219,9 @@ public class SportsMissionPool
 			// Go through all challenges again and dont complain this time
 			i = 0;
 
-			// This loop has no bound on i; if no challenge passes even with history ignored,
-			// missionPool[i] runs past the end of the list.
-			while (!expression)
+			// If no challenge passes even with history ignored, this loop ends at the end of the
+			// list and no challenge is returned.
+			while (!expression && i < missionPool.Count)
 			{
 				newchallenge = ApproveMission(missionPool[i], true);
 				if (newchallenge != null)
