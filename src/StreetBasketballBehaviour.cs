@@ -127,6 +127,7 @@ public class StreetBasketballBehaviour : MonoBehaviour {
         }
 
         SetTrailColor(Color.cyan, Color.blue);
+        color = blueColor;
         ballBg.color = blueColor;
         glow.color = blueColorGlow;
     }
@@ -145,6 +146,7 @@ public class StreetBasketballBehaviour : MonoBehaviour {
         }
 
         SetTrailColor(Color.magenta, Color.red);
+        color = redColor;
         ballBg.color = redColor;
         glow.color = redColorGlow;
     }
