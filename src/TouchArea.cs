@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
 /// Routes touches, or the mouse when no touch is held, into TouchBegan, TouchMoved and TouchEnded
@@ -18,9 +19,10 @@ public abstract class TouchArea : MonoBehaviour
 	private bool mouseButtonDown_ = false;
 	/// <summary>
 	/// Counts only touches that began inside the rect (or anywhere if allowed). Ended and Canceled
-	/// decrement it for any finger, so it can drop below zero.
+	/// decrement it only for fingers it counted, so it never drops below zero.
 	/// </summary>
 	private int touchesDown_ = 0;
+	private readonly HashSet<int> countedFingers_ = new HashSet<int>();
 
 	public abstract void ScrollUpdate();
 
@@ -58,7 +60,8 @@ public abstract class TouchArea : MonoBehaviour
 				if(!allowTouchFromAnywhere && !RectTransformUtility.RectangleContainsScreenPoint(rt, touch.position, uiCamera))
 					continue;
 				TouchBegan(touch.fingerId, position);
-				touchesDown_++;
+				if (countedFingers_.Add(touch.fingerId))
+					touchesDown_++;
 				asTouch = true;
 			}
 			else if (touch.phase == TouchPhase.Moved)
@@ -68,12 +71,14 @@ public abstract class TouchArea : MonoBehaviour
 			else if (touch.phase == TouchPhase.Ended)
 			{
 				TouchEnded(touch.fingerId, position);
-				touchesDown_--;
+				if (countedFingers_.Remove(touch.fingerId))
+					touchesDown_--;
 			}
 			else if (touch.phase == TouchPhase.Canceled)
 			{
 				TouchCanceled(touch.fingerId);
-				touchesDown_--;
+				if (countedFingers_.Remove(touch.fingerId))
+					touchesDown_--;
 			}
 		}
 
