@@ -1115,7 +1115,6 @@ public partial class GameManager : SingletonBase<GameManager>
 		{	
 			dailyChallengesPopUp.UpdateChallengeDetails();
 		}
-		var mainmenu = MenuHandler.FindObjectOfType<MenuHandler>();
 		SaveGame();
 	}
 

@@ -191,7 +191,6 @@ namespace Serializer
             gm.PlayerData.waitingForNewLevel = true;
             DateTime currTime = GameManager.Instance.GetServerOrDeviceTime();
             DateTime newTime = currTime;
-            var abc = gm.PlayerData.statistics.dailySportsChallengesCompleted;
             newTime = newTime.AddMinutes(LeagueManager.Instance.MinutesToWaitBetweenMissions());
             gm.PlayerData.newSportsChallengeTime = newTime;
 
