@@ -18,10 +18,9 @@ public abstract class TouchArea : MonoBehaviour
 	
 	private bool mouseButtonDown_ = false;
 	/// <summary>
-	/// Counts only touches that began inside the rect (or anywhere if allowed). Ended and Canceled
-	/// decrement it only for fingers it counted, so it never drops below zero.
+	/// Holds only fingers whose touch began inside the rect (or anywhere if allowed). Ended and
+	/// Canceled remove only fingers held here.
 	/// </summary>
-	private int touchesDown_ = 0;
 	private readonly HashSet<int> countedFingers_ = new HashSet<int>();
 
 	public abstract void ScrollUpdate();
@@ -47,7 +46,7 @@ public abstract class TouchArea : MonoBehaviour
 		}
 
 		// To avoid to one hand close mouse one hand touch, some callback was called first
-		bool asTouch = touchesDown_ > 0;
+		bool asTouch = countedFingers_.Count > 0;
 		var rt = GetComponent<RectTransform>();
 		foreach (var touch in Input.touches)
 		{
@@ -60,8 +59,7 @@ public abstract class TouchArea : MonoBehaviour
 				if(!allowTouchFromAnywhere && !RectTransformUtility.RectangleContainsScreenPoint(rt, touch.position, uiCamera))
 					continue;
 				TouchBegan(touch.fingerId, position);
-				if (countedFingers_.Add(touch.fingerId))
-					touchesDown_++;
+				countedFingers_.Add(touch.fingerId);
 				asTouch = true;
 			}
 			else if (touch.phase == TouchPhase.Moved)
@@ -71,14 +69,12 @@ public abstract class TouchArea : MonoBehaviour
 			else if (touch.phase == TouchPhase.Ended)
 			{
 				TouchEnded(touch.fingerId, position);
-				if (countedFingers_.Remove(touch.fingerId))
-					touchesDown_--;
+				countedFingers_.Remove(touch.fingerId);
 			}
 			else if (touch.phase == TouchPhase.Canceled)
 			{
 				TouchCanceled(touch.fingerId);
-				if (countedFingers_.Remove(touch.fingerId))
-					touchesDown_--;
+				countedFingers_.Remove(touch.fingerId);
 			}
 		}
 
