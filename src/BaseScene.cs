@@ -976,8 +976,8 @@ public class BaseScene : MonoBehaviour {
         int randomId = UnityEngine.Random.Range(0, pool.Length);
         CarBehavior car = _gman.GetCar(pool[randomId]);
 
-        // pick another car if this one isn't unlocked
-        while (car.unlockedBy == UnlockedBy.None) {
+        // pick another car if this one isn't unlocked, while the pool holds one that is
+        while (car.unlockedBy == UnlockedBy.None && Array.Exists(pool, id => _gman.GetCar(id).unlockedBy != UnlockedBy.None)) {
             randomId = UnityEngine.Random.Range(0, pool.Length);
             car = _gman.GetCar(pool[randomId]);
         }

@@ -29,7 +29,7 @@ public class FacebookManager : SingletonBase<FacebookManager> {
 	//removes all the data that may be exist
 	public void LogoutQuery() {
 		FB.LogOut();
-		Friends.Clear();
+		if(Friends != null) { Friends.Clear(); }
 		Friends = null;
 		ProfilePicture = null;
 
@@ -115,7 +115,8 @@ public class FacebookManager : SingletonBase<FacebookManager> {
 	/// </summary>
 	private IEnumerator GetScoresNow(IResult result) {
 		IDictionary<string,object> data = result.ResultDictionary;
-		List<object> scorelist = (List<object>) data["data"];
+		// A failed query reads as no friends' scores, so the callbacks still fire.
+		List<object> scorelist = data != null && data.ContainsKey("data") ? (List<object>) data["data"] : new List<object>();
 		Friends = new List<Friend>();
 
 		foreach(var ob in scorelist) {
@@ -393,7 +394,8 @@ public class FacebookManager : SingletonBase<FacebookManager> {
 	}
 	public void GetProfilePicture(string id, profilePicture del) {
 		delPicture = del;
-		FB.API(id + "/picture?type=square&height=201&width=201", HttpMethod.GET, GotPicture);
+		// Each reply is handed to the callback of its own request.
+		FB.API(id + "/picture?type=square&height=201&width=201", HttpMethod.GET, delegate(IGraphResult result) { delPicture = del; GotPicture(result); });
 	}
 
 	profilePicture delPicture = null;
@@ -475,7 +477,7 @@ public class FacebookManager : SingletonBase<FacebookManager> {
 
 
 
-		foreach(Friend f in Friends) {
+		foreach(Friend f in Friends ?? new List<Friend>()) {
 			friendIDs.Add(f.id);
 		}
 		bool foundFriend = true;
@@ -521,7 +523,7 @@ public class FacebookManager : SingletonBase<FacebookManager> {
 
 
 
-		if(result != null) {
+		if(result != null && result.ResultDictionary != null && result.Error == null) {
 
 			IDictionary<string,object> data = result.ResultDictionary;
 			List<object> scorelist = (List<object>) data["data"];
@@ -563,12 +565,12 @@ public class FacebookManager : SingletonBase<FacebookManager> {
 				DateTime dt = Convert.ToDateTime(entry["created_time"].ToString());
 				if(entry.ContainsKey("data") && entry["data"].ToString() == "ticket") {
 					if(SingletonBase<GameManager>.instance.PlayerData.newLastTicketGot.ContainsKey(fromId)) {
-						if((Convert.ToDateTime(SingletonBase<GameManager>.instance.PlayerData.newLastTicketGot["fromId"]) - dt).TotalDays < 1) {
+						if((dt - Convert.ToDateTime(SingletonBase<GameManager>.instance.PlayerData.newLastTicketGot[fromId])).TotalDays < 1) {
 							continue;
 						}
 					}
 					else {
-						SingletonBase<GameManager>.instance.PlayerData.newLastTicketGot["fromId"] = dt.ToString();
+						SingletonBase<GameManager>.instance.PlayerData.newLastTicketGot[fromId] = dt.ToString();
 					}
 					FB.API(fromId  + "/picture?type=square&height=201&width=201", HttpMethod.GET , FbGetSenderPicture);
 
@@ -656,9 +658,9 @@ public class FacebookManager : SingletonBase<FacebookManager> {
 			foreach(string s in requests) {
 				FB.API(s, HttpMethod.DELETE, DeleteResult);
 			}
-
-			isParsingGifts = false;
 		}
+		// Reset also when the query failed, so later gift updates are parsed.
+		isParsingGifts = false;
 	}
 
 	public void UpdateFriendList() {

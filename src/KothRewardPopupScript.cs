@@ -97,12 +97,10 @@ public class KothRewardPopupScript : MonoBehaviour {
 			kothText.transform.parent.localScale = Vector3.zero;
 			kothText.transform.parent.gameObject.SetActive(true);
 			Trophy.sprite = Resources.Load<Sprite>("Bobblehead/Trophy" + SingletonBase<LeagueManager>.Instance.GetRankNameKey(-1, false));
-			// "plus x stars" is filled with n, the number of reward kinds, not with the star
-			// count.
 			if (SingletonBase<LeagueManager>.Instance.GetCurrentRankStars(-1) < SingletonBase<GameManager>.Instance.starsAddedLastTime)
 				kothText.text = SingletonBase<LocalizationManager>.Instance.GetFormattedString("you_hit_x_league", new string[] {SingletonBase<LeagueManager>.Instance.GetRankNameKey(-1, false)});
 			else
-				kothText.text = SingletonBase<LocalizationManager>.Instance.GetFormattedString("plus_x_stars_gained", new string[] {n.ToString()});
+				kothText.text = SingletonBase<LocalizationManager>.Instance.GetFormattedString("plus_x_stars_gained", new string[] {SingletonBase<GameManager>.Instance.starsAddedLastTime.ToString()});
 		}
 
 		// Each pass picks a random remaining reward kind, so item slot order differs between

@@ -653,9 +653,9 @@ public class LadderScrollView : ScrollRect
 			// rank is for league
 			int rank = SingletonBase<LeagueManager>.Instance.GetRank( ob.CurrentStars );
 
-			// GetRank is given the friend's raw stars, and the league's minimum is added to get
-			// the ladder value. Example: 3 stars in a league whose minimum is 20 shows as 23.
-			int displayedStars = ob.CurrentStars + SingletonBase<LeagueManager>.Instance.RankMinStars[rank];
+			// A friend's stars are the season total, as the player's own are, so they already
+			// hold the league's minimum.
+			int displayedStars = ob.CurrentStars;
 
 			GameObject CarFriend = (GameObject)Instantiate(CarTemplate);
 			CarFriend.transform.SetParent(Leagues[rank].transform.GetChild(1));

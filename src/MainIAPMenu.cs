@@ -62,8 +62,8 @@ public class MainIAPMenu : MenuScreenBase
 
   public override void WillEnterMenu()
   {
-    // Drone2 is fetched and parented only once; the parenting sets local position after the move,
-    // so the world position is kept at the parent change.
+    // Drone2 is fetched and parented only once; it keeps its zero local position, so it sits at
+    // the new parent's origin.
     if(Drone1 == null && Drone2 == null)
     {
       DroneMenuHandler dmh = GetComponent<DroneMenuHandler>();
@@ -71,7 +71,7 @@ public class MainIAPMenu : MenuScreenBase
       Drone2 = dmh.GetDroneObject(DroneMenuHandler.DroneType.Casino);
       Drone2.SetActive(true);
       Drone2.transform.localPosition = new Vector3(0,0,0);
-      Drone2.transform.parent = AnimateFromTop.transform;
+      Drone2.transform.SetParent(AnimateFromTop.transform, false);
     }
     base.WillEnterMenu();
     AnalyticsController.Event("Mode Selection Entered", new string[]{"Menu"});

@@ -33,14 +33,18 @@ public class QualitySettingsManager : SingletonBase<QualitySettingsManager> {
     }
 
     public void DetermineDevicePower () {
-        // The test is a coroutine and only starts here, so isLowPowered still holds the previous
-        // result (false at first) when it is read below.
         RunFrameRateTest();
+        StartCoroutine(DisableRecordingIfLowPowered());
+	}
+
+    // The test is a coroutine, so isLowPowered is read once it has finished.
+    IEnumerator DisableRecordingIfLowPowered () {
+        while (_testIsRunning) yield return null;
         if(isLowPowered && GameManager.instance.PlayerData.gamePhase <= 1)
         {
             PlayerPrefs.SetInt("EveryplayEnabled",0);
         }
-	}
+    }
 
     public void RunFrameRateTest()
     {

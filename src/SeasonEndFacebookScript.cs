@@ -51,8 +51,8 @@ public class SeasonEndFacebookScript : MonoBehaviour
 
     private void OnDisable()
     {
-        // AddFriend already added each amount to PlayerData.coins, and AddCoins adds goldGained
-        // again here.
+        // AddFriend already added each amount to PlayerData.coins; AddCoins only rolls the coin
+        // counter up by goldGained.
         if (goldGained != 0)
         {
             SingletonBase<GameManager>.Instance.AddCoins(goldGained);
@@ -86,7 +86,8 @@ public class SeasonEndFacebookScript : MonoBehaviour
     private IEnumerator PopulateFriendList()
     {
         var counter = 0;
-        foreach (var facebookFriend in SingletonBase<FacebookManager>.Instance.Friends)
+        // The friends' scores may not have loaded yet after the login.
+        foreach (var facebookFriend in SingletonBase<FacebookManager>.Instance.Friends ?? new System.Collections.Generic.List<FacebookManager.Friend>())
         {
             counter++;
             AddFriend(facebookFriend);

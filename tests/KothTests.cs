@@ -235,8 +235,15 @@ namespace Tests
                 gm.kothChallengeManager.AwardCoins = true;
                 gm.kothChallengeManager.AwardTickets = true;
                 int coins = gm.PlayerData.coins, tickets = gm.PlayerData.tickets;
+                // The league runs and the round earned one star; the coins are left from an earlier round.
+                run.Frames(1);
+                SetServerTime(gm, Day(0));
+                SingletonBase<LeagueManager>.Instance.StartUp();
+                SingletonBase<LeagueManager>.Instance.AddStar(false, 1);
 
                 popup.gameObject.SetActive(true);
+
+                Assert.Equal("+1 stars gained", popup.kothText.text);
 
                 Assert.True(popup.Item1.activeSelf && popup.Item2.activeSelf);
                 Assert.False(popup.Item3.activeSelf);

@@ -286,6 +286,8 @@ namespace Tests
                 match.Frames(3);
                 Assert.Null(match.Scene.mapScript);
 
+                // The client offers only car 2, which here no unlock gives.
+                match.Run.Game.GetCar(2).unlockedBy = Utils.UnlockedBy.None;
                 match.ClientStarts();
                 var scene = (MultiplayerScene)match.Scene;
                 Assert.Contains(scene.mapScript.id, new[] { 6, 7 });

@@ -297,7 +297,9 @@ namespace Tests
                 root.SetActive(false);
                 var screen = new GameObject("IAPShopMenu", typeof(RectTransform));
                 screen.transform.SetParent(root.transform);
-                new GameObject("AnimateFromTop", typeof(RectTransform)).transform.SetParent(screen.transform);
+                var top = new GameObject("AnimateFromTop", typeof(RectTransform));
+                top.transform.SetParent(screen.transform);
+                top.transform.localPosition = new Vector3(0, 400, 0);
                 // The casino drone the screen fetches from the drone handler beside it.
                 var drones = screen.AddComponent<DroneMenuHandler>();
                 var layout = new GameObject("Layout");
@@ -320,6 +322,7 @@ namespace Tests
                 Transform drone = screen.transform.Find("AnimateFromTop").GetChild(0);
                 Assert.True(drone.gameObject.activeInHierarchy);
                 Assert.NotNull(drone.GetComponent<DroneMenuItem>());
+                Assert.Equal(Vector3.zero, drone.localPosition);
 
                 shop.gameObject.SetActive(true);
                 Assert.StartsWith("BasketballPack", Item(shop, 0).name);
