@@ -393,7 +393,6 @@ public class FacebookManager : SingletonBase<FacebookManager> {
 
 	}
 	public void GetProfilePicture(string id, profilePicture del) {
-		delPicture = del;
 		// Each reply is handed to the callback of its own request.
 		FB.API(id + "/picture?type=square&height=201&width=201", HttpMethod.GET, delegate(IGraphResult result) { delPicture = del; GotPicture(result); });
 	}
